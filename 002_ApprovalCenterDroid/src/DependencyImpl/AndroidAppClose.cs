@@ -1,0 +1,20 @@
+using Android.App;
+using ApprovalCenter.DependencyServices;
+using System.Diagnostics;
+using AndroidOs = Android.OS;
+
+namespace ApprovalCenter.Droid.DependencyImpl
+{
+    public class AndroidAppClose : IAppClose
+    {
+        public AndroidAppClose()
+        {
+
+        }
+
+        public void CloseApp()
+        {
+            AndroidOs.Process.KillProcess(AndroidOs.Process.MyPid());
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using ApprovalCenter.Service.Provider;
+using System;
+using System.Threading.Tasks;
+
+namespace ApprovalCenter.Droid.DependencyImpl
+{
+    public class DeviceServiceAndroid : IDeviceService
+    {
+        public async Task<string> GetIdentifier()
+        {
+            await Task.Delay(1000);
+            return MainActivity.AdvertisingId;
+        }
+    }
+}

@@ -9,7 +9,7 @@ using System.Net;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
-using PinAuthentication.Service.WebService.Config;
+using static PinAuthentication.Service.WebService.Config;
 using PinAuthentication.Service.WebService;
 using Microsoft.AppCenter.Crashes;
 using PinAuthentication.Models;

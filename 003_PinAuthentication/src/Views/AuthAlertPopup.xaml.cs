@@ -15,7 +15,7 @@ namespace PinAuthentication.Views
         /// The button is wired before the view model is bound. A page of 0 only closes the popup;
         /// any other value closes it and then navigates.
         /// </summary>
-        public AuthAlertPopup(string heading, string imageName, string content1, string content2, string buttonText, int page, bool isButtonVisible)
+        public AuthAlertPopup(string heading, string imageName, string content1, string content2, string buttonText = "", int page = 0, bool isButtonVisible = false)
         {
             InitializeComponent();
             RegisterClick(buttonText, page, isButtonVisible);

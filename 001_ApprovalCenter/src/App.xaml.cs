@@ -11,7 +11,7 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static ApprovalCenter.Business.EnumRepository;
+using ApprovalCenter.Business.EnumRepository;
 using static ApprovalCenter.Model.ServiceModel.ApplicationDetailsResponse;
 
 namespace ApprovalCenter

@@ -12,7 +12,7 @@ using ModernHttpClient;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using PinAuthentication.Models;
-using Providers;
+using static ApprovalCenter.Providers;
 using Microsoft.AppCenter.Crashes;
 using System.Linq;
 using System.Net;

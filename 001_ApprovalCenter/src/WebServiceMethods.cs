@@ -9,12 +9,10 @@ using ApprovalCenter.Business.EnumRepository;
 using ApprovalCenter.Data;
 using ApprovalCenter.Model;
 using ApprovalCenter.Model.ServiceModel;
-using ApprovalCenter.Resources.Langauge;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using SQLiteNetExtensionsAsync.Extensions;
 using Xamarin.Forms;
-using static ApprovalCenter.Model.TransactionsModel;
 using String = System.String;
 using Tuple = ApprovalCenter.Model.ServiceModel.Tuple;
 

@@ -2,6 +2,7 @@ using ApprovalCenter.DependencyServices;
 using PinAuthentication.DependencyServices;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ApprovalCenter.DependencyImpl.AuthAppClose))]
 namespace ApprovalCenter.DependencyImpl
 {
     /// <summary>

@@ -4,6 +4,7 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ApprovalCenter.DependencyImpl.AuthDeviceService))]
 namespace ApprovalCenter.DependencyImpl
 {
     /// <summary>

@@ -6,6 +6,7 @@ using Rg.Plugins.Popup.Extensions;
 using System;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ApprovalCenter.DependencyImpl.AuthNavigation))]
 namespace ApprovalCenter.DependencyImpl
 {
     public class AuthNavigation : IAuthNavigation

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using ApprovalCenter.Miscellaneous;
 using Microsoft.AppCenter.Crashes;
 using PinAuthentication.Views;
-using PinAuthentication.Database;
 using System.Linq;
 
 namespace ApprovalCenter.Model

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using Ej2Core;
 using Xamarin.Forms;
 using ApprovalCenter.Model;
 using ApprovalCenter.Model.ServiceModel;
@@ -9,7 +8,6 @@ using ApprovalCenter.Miscellaneous;
 using Plugin.Connectivity;
 using Microsoft.AppCenter.Crashes;
 using ApprovalCenter.ViewModel;
-using ApprovalCenter.View;
 
 namespace ApprovalCenter.ViewModel
 {

@@ -1,4 +1,3 @@
-using Ej2Core;
 using Xamarin.Forms;
 using ApprovalCenter.Model.ServiceModel;
 using ApprovalCenter.Model;

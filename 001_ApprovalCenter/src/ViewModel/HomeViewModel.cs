@@ -1,11 +1,9 @@
 using ApprovalCenter.Model;
 using ApprovalCenter.Model.ServiceModel;
 using ApprovalCenter.Miscellaneous;
-using ApprovalCenter.View;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
-using PinAuthentication.Database;
 using Plugin.Connectivity;
 using System;
 using System.Collections.Generic;

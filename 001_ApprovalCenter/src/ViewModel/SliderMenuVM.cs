@@ -1,5 +1,4 @@
 using Microsoft.AppCenter.Crashes;
-using PinAuthentication.Database;
 using PinAuthentication.Views;
 using System;
 using System.Windows.Input;
@@ -7,7 +6,6 @@ using Xamarin.Forms;
 using ApprovalCenter.Model;
 using System.Threading.Tasks;
 using SQLite;
-using ApprovalCenter.View;
 
 namespace ApprovalCenter.ViewModel
 {

@@ -1,18 +1,13 @@
-using ApprovalCenter.Session;
 using System.Net.Http;
 using Plugin.Connectivity;
-using ApprovalCenter.View;
 using Plugin.InputKit.Shared.Controls;
 using Rg.Plugins.Popup.Extensions;
 using PinAuthentication;
 using PinAuthentication.Models;
 using ApprovalCenter.DependencyServices;
-using ApprovalCenter.Constants;
 using ApprovalCenter.Views;
 using Xamarin.Forms;
 using ApprovalCenter.Model;
-using ApprovalCenter.Model.DataModel;
-using ApprovalCenter.ViewModel.ParentViewModel;
 
 namespace ApprovalCenter.ViewModel
 {
@@ -75,6 +70,17 @@ namespace ApprovalCenter.ViewModel
             }
         } 
         #endregion
-    
+
+        public override void InitialiseVM(ContentPage _cp)
+        {
+        }
+
+        public override void PopulateFromModel()
+        {
+        }
+
+        public override void SyncToModel()
+        {
+        }
     }
 }

@@ -1,9 +1,6 @@
-using ApprovalCenter.Constants;
 using ApprovalCenter.Converter;
 using ApprovalCenter.DependencyServices;
 using ApprovalCenter.Model;
-using ApprovalCenter.Model.DataModel;
-using ApprovalCenter.Services;
 using ApprovalCenter.ViewModel;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;

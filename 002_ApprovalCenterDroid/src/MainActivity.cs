@@ -22,6 +22,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(ApprovalCenter.ContentViewWithBorder), typeof(ApprovalCenter.Droid.ContentViewWithBorderRenderer))]
 namespace ApprovalCenter.Droid
 {
     /// <summary>

@@ -18,6 +18,38 @@ namespace ApprovalCenter.Droid
 			}
 		}
 		
+		public class Layout
+		{
+			
+			public const int Tabbar = 2131427328;
+			
+			public const int Toolbar = 2131427329;
+			
+			static Layout()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout()
+			{
+			}
+		}
+		
+		public class Style
+		{
+			
+			public const int MainTheme = 2131689472;
+			
+			static Style()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Style()
+			{
+			}
+		}
+		
 		public class Xml
 		{
 			

@@ -15,15 +15,15 @@ namespace ApprovalCenter.Tests
         [Fact]
         public void QueryStringEscapesPairsAndJoinsThemWithAmpersands()
         {
-            var query = WebServiceMethods.ToQueryString(new Dictionary<string, string> { { "a", "1" }, { "b c", "x y&z" } });
+            var query = PinAuthentication.WebServiceMethods.ToQueryString(new Dictionary<string, string> { { "a", "1" }, { "b c", "x y&z" } });
             Assert.Equal("?a=1&b%20c=x%20y%26z", query);
-            Assert.Null(WebServiceMethods.ToQueryString(new Dictionary<string, string> { { "a", null } }));
+            Assert.Null(PinAuthentication.WebServiceMethods.ToQueryString(new Dictionary<string, string> { { "a", null } }));
         }
 
         [Fact]
         public void UrlStringFillsEscapedPlaceholdersAndLeavesUnknownOnes()
         {
-            var url = WebServiceMethods.ToURLString("/User/{id}/{other}", new Dictionary<string, string> { { "id", "a b" } });
+            var url = PinAuthentication.WebServiceMethods.ToURLString("/User/{id}/{other}", new Dictionary<string, string> { { "id", "a b" } });
             Assert.Equal("/User/a%20b/{other}", url);
         }
 

@@ -5,6 +5,7 @@ using Android.Content;
 
 using ApprovalCenter.DependencyServices;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ApprovalCenter.Droid.DependencyImpl.AlertServiceAndroid))]
 namespace ApprovalCenter.Droid.DependencyImpl
 {
 	public class AlertServiceAndroid : IAlert

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using AndroidIntent = Android.Content.Intent;
 using AndroidOs = Android.OS;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ApprovalCenter.Droid.DependencyImpl.AndroidDownloader))]
 namespace ApprovalCenter.Droid.DependencyImpl
 {
     /// <summary>

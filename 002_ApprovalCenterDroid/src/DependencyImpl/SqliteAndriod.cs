@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ApprovalCenter.Droid.DependencyImpl.SqliteAndriod))]
 namespace ApprovalCenter.Droid.DependencyImpl
 {
     class SqliteAndriod : ISQLite

@@ -17,7 +17,7 @@ using AppTheme = Xamarin.Essentials.AppTheme;
 using Color = Xamarin.Forms.Color;
 using Paint = Android.Graphics.Paint;
 
-[assembly: ExportRenderer(typeof(Entry_Experimental), typeof(MyEntryRenderer))]
+[assembly: ExportRenderer(typeof(ApprovalCenter.Controls.MyEntry), typeof(MyEntryRenderer))]
 namespace ApprovalCenter.Droid.Renderers
 {
 	public class MyEntryRenderer : EntryRenderer

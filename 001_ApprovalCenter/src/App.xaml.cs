@@ -127,7 +127,7 @@ namespace ApprovalCenter
                 if (response.ForceUpdateByAppNameResult == "error")
                 {
                     ForceUpdate = 3;
-                    Miscellaneous.CommonAlerts.ShowAlert("Something went wrong.Please contact administrator.", 2000).Wait();
+                    await Miscellaneous.CommonAlerts.ShowAlert("Something went wrong.Please contact administrator.", 2000);
                     return;
                 }
 
@@ -157,7 +157,7 @@ namespace ApprovalCenter
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
-                Miscellaneous.CommonAlerts.ShowAlert("Something went wrong.Please contact administrator.", 2000).Wait();
+                await Miscellaneous.CommonAlerts.ShowAlert("Something went wrong.Please contact administrator.", 2000);
             }
         }
     }

@@ -79,7 +79,7 @@ namespace ApprovalCenter
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
-                CommonAlerts.ShowAlert("Something went wrong.Please contact administrator.", 2000).Wait();
+                CommonAlerts.ShowAlert("Something went wrong.Please contact administrator.", 2000);
             }
         }
         public ApprovalDataListPage(String header)
@@ -108,7 +108,7 @@ namespace ApprovalCenter
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
-                CommonAlerts.ShowAlert("Something went wrong.Please contact administrator.", 2000).Wait();
+                CommonAlerts.ShowAlert("Something went wrong.Please contact administrator.", 2000);
 
 
             }
@@ -184,7 +184,7 @@ namespace ApprovalCenter
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
-                CommonAlerts.ShowAlert("Please Wait...", 2000).Wait();
+                await CommonAlerts.ShowAlert("Please Wait...", 2000);
             }
         }
 
@@ -1373,7 +1373,7 @@ namespace ApprovalCenter
                 {
                     Microsoft.AppCenter.Crashes.Crashes.TrackError(exx);
                 }
-                CommonAlerts.ShowAlert("Something went wrong.Please contact administrator.", 2000).Wait();
+                await CommonAlerts.ShowAlert("Something went wrong.Please contact administrator.", 2000);
             }
         }
 

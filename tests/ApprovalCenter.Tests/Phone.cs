@@ -16,7 +16,7 @@ namespace ApprovalCenter.Tests
     /// phone (AndroidHost in its own process) on a fresh device folder against it. A person's
     /// steps that many jobs share (registering, signing in) are here.
     /// </summary>
-    public sealed class World : IDisposable
+    public sealed partial class World : IDisposable
     {
         public const string Asha = "asha.rao@example.com";
 

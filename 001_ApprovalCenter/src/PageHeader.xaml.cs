@@ -30,8 +30,7 @@ namespace ApprovalCenter
                 Command = new Command(() =>
                 {
                     // Setting true asks the host page, through the two-way binding, to open the
-                    // side menu. If the host never resets IsSlide to false, later taps change
-                    // nothing and the host is not notified again.
+                    // side menu; the menu sets it back to false when it closes.
                     IsSlide = true;
                 })
             });

@@ -18,7 +18,7 @@ namespace ApprovalCenter
             get { return _PanelShowing; }
         }
 
-        public static readonly BindableProperty ShouldSlideProperty = BindableProperty.Create(nameof(ShouldSlide), typeof(bool), typeof(SliderMenu), false);
+        public static readonly BindableProperty ShouldSlideProperty = BindableProperty.Create(nameof(ShouldSlide), typeof(bool), typeof(SliderMenu), false, BindingMode.TwoWay);
 
         public bool ShouldSlide
         {

@@ -50,6 +50,21 @@ namespace AndroidHost
             }
         }
 
+        /// <summary>Runs the work once everything posted before it, and all that this posts in
+        /// turn, has run: as a person's next key comes after the screen has settled.</summary>
+        public void PostWhenIdle(Action work)
+        {
+            Post(_ =>
+            {
+                if (_queue.Count > 0)
+                {
+                    PostWhenIdle(work);
+                    return;
+                }
+                work();
+            }, null);
+        }
+
         public override SynchronizationContext CreateCopy()
         {
             return this;

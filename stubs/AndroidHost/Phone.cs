@@ -46,8 +46,13 @@ namespace AndroidHost
                 string line;
                 while ((line = input.ReadLine()) != null)
                 {
+                    // A person's next command comes once the last one is done (all its keys typed).
                     string command = line;
-                    _looper.Post(_ => Command(command), null);
+                    using (var done = new ManualResetEventSlim())
+                    {
+                        _looper.Post(_ => Command(command, done.Set), null);
+                        done.Wait(TimeSpan.FromSeconds(30));
+                    }
                 }
                 _looper.Post(_ => Close("[quit]"), null);
             }) { IsBackground = true };
@@ -82,17 +87,20 @@ namespace AndroidHost
                 }
             };
 
+            FormsAppCompatActivity.ApplicationLoaded += (sender, e) => PageLife.Follow(((FormsAppCompatActivity)sender).LoadedApplication);
+
             Type launcher = typeof(ApprovalCenter.Droid.MainActivity).Assembly.GetTypes()
                 .First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Activity.Launch(launcher);
             _poll = new Timer(_ => _looper.Post(__ => Print(false), null), null, 100, 100);
         }
 
-        void Command(string line)
+        void Command(string line, Action done)
         {
             line = line.Trim();
             if (_closed || line.Length == 0)
             {
+                done();
                 return;
             }
             int space = line.IndexOf(' ');
@@ -105,12 +113,17 @@ namespace AndroidHost
                     Tap(argument);
                     break;
                 case "type":
-                    if (!(_focused is InputView))
+                    _looper.PostWhenIdle(() =>
                     {
+                        if (_focused is InputView)
+                        {
+                            TypeFrom(argument, 0, done);
+                            return;
+                        }
                         _out.WriteLine("No entry has the focus: tap one first.");
-                        break;
-                    }
-                    TypeFrom(argument, 0);
+                        Print(true);
+                        done();
+                    });
                     return;
                 case "back":
                     Activity.Running.LastOrDefault()?.OnBackPressed();
@@ -125,12 +138,14 @@ namespace AndroidHost
                     break;
                 case "quit":
                     Close("[quit]");
+                    done();
                     return;
                 default:
                     _out.WriteLine("Commands: tap TEXT, type TEXT, back, refresh, quit");
                     break;
             }
             _looper.Post(_ => Print(true), null);
+            done();
         }
 
         /// <summary>Taps what shows the text on the top layer: exactly, then in any case, then
@@ -152,18 +167,17 @@ namespace AndroidHost
 
         /// <summary>One key at a time into the focused entry, through its renderer's view where it
         /// has one, so that the app can move the focus between keys as on a phone.</summary>
-        void TypeFrom(string text, int index)
+        void TypeFrom(string text, int index, Action done)
         {
-            if (index >= text.Length)
-            {
-                Print(true);
-                return;
-            }
             var input = _focused as InputView;
-            if (input == null)
+            if (index >= text.Length || input == null)
             {
-                _out.WriteLine("No entry has the focus any more.");
+                if (input == null)
+                {
+                    _out.WriteLine("No entry has the focus any more.");
+                }
                 Print(true);
+                done();
                 return;
             }
             var renderer = Platform.GetRenderer(input) as EntryRenderer;
@@ -175,7 +189,7 @@ namespace AndroidHost
             {
                 input.Text = (input.Text ?? "") + text[index];
             }
-            _looper.Post(_ => TypeFrom(text, index + 1), null);
+            _looper.PostWhenIdle(() => TypeFrom(text, index + 1, done));
         }
 
         /// <summary>Called for each element drawn: its renderer is made once, as Android makes
@@ -194,23 +208,32 @@ namespace AndroidHost
             }
         }
 
+        /// <summary>
+        /// Android moves the focus on the main looper: a request to take it is done after the
+        /// current work, so that the box losing it has finished first; giving it up is at once.
+        /// </summary>
         void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs args)
         {
             var element = (VisualElement)sender;
-            if (args.Focus)
+            args.Result = true;
+            if (!args.Focus)
+            {
+                if (_focused == element)
+                {
+                    _focused = null;
+                }
+                element.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+                return;
+            }
+            _looper.Post(_ =>
             {
                 if (_focused != null && _focused != element)
                 {
                     _focused.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
                 }
                 _focused = element;
-            }
-            else if (_focused == element)
-            {
-                _focused = null;
-            }
-            element.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, args.Focus);
-            args.Result = true;
+                element.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+            }, null);
         }
 
         string Render()

@@ -4,6 +4,7 @@
 // then sends it a person's commands and reads back the screens that it prints.
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Text;
 using System.Threading;
 
@@ -110,7 +111,9 @@ namespace AndroidHost
             {
                 errors = _errors.ToString();
             }
-            throw new TimeoutException("The phone never showed " + what + ". Last screen:\n" + Screen + "\nErrors:\n" + errors);
+            var output = Output.Split('\n');
+            throw new TimeoutException("The phone never showed " + what + ". Last screen:\n" + Screen
+                + "\nLast output:\n" + string.Join("\n", output.Skip(Math.Max(0, output.Length - 30))) + "\nErrors:\n" + errors);
         }
 
         public bool WaitForExit(int seconds)

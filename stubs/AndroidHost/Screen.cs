@@ -92,7 +92,8 @@ namespace AndroidHost
                     return;
                 case Button button:
                     lines.Add("<" + button.Text + ">" + (button.IsEnabled ? "" : " (off)"));
-                    AddTarget(button.Text, () =>
+                    // An input-transparent button lets the tap through to what holds it.
+                    AddTarget(button.Text, button.InputTransparent ? tap : () =>
                     {
                         if (button.IsEnabled)
                         {
@@ -222,7 +223,14 @@ namespace AndroidHost
             {
                 return null;
             }
-            return () => gesture.SendTapped(view);
+            // A disabled view takes no taps, as on Android.
+            return () =>
+            {
+                if (view.IsEnabled)
+                {
+                    gesture.SendTapped(view);
+                }
+            };
         }
 
         void AddTarget(string text, Action tap)

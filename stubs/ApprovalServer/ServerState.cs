@@ -149,6 +149,15 @@ namespace ApprovalServer
             get { lock (gate) { return decisions.ToArray(); } }
         }
 
+        /// <summary>How many sign-ins of the approver have not been ended by a sign-out.</summary>
+        public int OpenLogins(string email)
+        {
+            lock (gate)
+            {
+                return tokens.Values.Distinct().Count(l => !l.Ended && string.Equals(l.Approver?.EmailID, email, StringComparison.OrdinalIgnoreCase));
+            }
+        }
+
         #region PIN service
 
         public PinAnswer VerifyDevice(DeviceVerificationReq r)

@@ -51,9 +51,11 @@ namespace ApprovalCenter.Tests
             return Phone;
         }
 
-        /// <summary>The last OTP that the server mailed to the address.</summary>
+        /// <summary>The last OTP that the server mailed to the address, once the phone shows
+        /// the OTP page.</summary>
         public string Otp(string email)
         {
+            Phone.WaitFor("Enter OTP");
             return State.Mails.Last(m => m.To == email).Text.Split(' ').Last();
         }
 
@@ -67,27 +69,51 @@ namespace ApprovalCenter.Tests
         public void Register(string email, string pin)
         {
             Launch().WaitFor("[E-mail ID: ]");
+            SubmitEmail(email);
+            EnterOtp(Otp(email));
+            SetPin(pin, pin);
+            Phone.WaitFor("Forgot PIN");
+        }
+
+        public void SubmitEmail(string email)
+        {
             TypeInto("E-mail ID", email);
             Phone.WaitFor("[E-mail ID: " + email + "]*");
             Phone.Tap("Submit");
+        }
+
+        public void EnterOtp(string otp)
+        {
             Phone.WaitFor("Enter OTP");
-            TypeInto("_", Otp(email));
-            Phone.WaitFor("[" + Otp(email).Last() + "]");
+            TypeInto("_", otp);
+            Phone.WaitFor("[" + otp.Last() + "]*");
             Phone.Tap("Verify");
+        }
+
+        /// <summary>The set-PIN page: the PIN, then its confirmation once the focus has moved.</summary>
+        public void SetPin(string pin, string confirmation)
+        {
             Phone.WaitFor("Set PIN");
             TypeInto("_", pin);
             Phone.WaitUntil(s => s.Contains("[" + pin.Last() + "]") && s.Contains("[_]*"), "the confirmation's focus");
-            Phone.Type(pin);
-            Phone.WaitUntil(s => s.Split("[" + pin.Last() + "]").Length == 3, "the PIN twice");
+            Phone.Type(confirmation);
+            Phone.WaitFor("[" + confirmation.Last() + "]*");
             Phone.Tap("Set PIN");
-            Phone.WaitFor("Forgot PIN");
         }
 
         public void Login(string pin)
         {
+            Phone.WaitFor("Forgot PIN");
             TypeInto("_", pin);
             Phone.WaitFor("[" + pin.Last() + "]*");
             Phone.Tap("Login");
+        }
+
+        /// <summary>Waits for the text to show, then for it to go (an alert closing).</summary>
+        public void Sees(string text)
+        {
+            Phone.WaitFor(text);
+            Phone.WaitUntil(s => !s.Contains(text), "\"" + text + "\" close");
         }
 
         public void Dispose()

@@ -250,10 +250,9 @@ namespace ApprovalCenter
                             SegmentControl.HorizontalOptions = LayoutOptions.CenterAndExpand;
                             SegmentControl.WidthRequest = 200;
 
-                            // This guard and the inner one keep SegmentControl at no more than
-                            // three options. The method runs again after every action, and without
-                            // the guard the same segments would be added again.
-                            if (SegmentControl.Children.Count() <= 2)
+                            // The segments are added once. The method runs again after every
+                            // action, and without the guard the same segments would be added again.
+                            if (SegmentControl.Children.Count() == 0)
                             {
                                 foreach (string sData in DataModel.UIConfigDataModel.Tuple.Segment)
                                 {
@@ -344,8 +343,8 @@ namespace ApprovalCenter
                             // This step runs after an approve or reject. Any row whose first
                             // attribute's RequestID is in StoredRequestIDs is dropped, and
                             // SelectedItemCount goes down by one for each dropped row that was
-                            // selected.
-                            for (int index = 0; index < objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple.Count(); index++)
+                            // selected. The walk goes backward so a removal skips no row.
+                            for (int index = objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple.Count() - 1; index >= 0; index--)
                             {
                                 for (int i = 0; i < DataModel.StoredRequestIDs.Count(); i++)
                                 {
@@ -357,6 +356,8 @@ namespace ApprovalCenter
                                         }
                                         objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple.RemoveAt(index);
                                         SelectedRequestedId.Clear();
+                                        SelectedRoleId.Clear();
+                                        break;
                                     }
 
                                 }
@@ -692,10 +693,10 @@ namespace ApprovalCenter
                             HeightRequest = 30,
                             Padding = new Thickness(5),
                         };
-                        // An empty Binding makes the frame share the cell's Attribute.
+                        // A "." Binding makes the frame share the cell's Attribute.
                         // BindingContextChanged then fires each time a recycled cell gets a new
                         // item.
-                        attachmentFrame.SetBinding(BindingContextProperty, new Binding());
+                        attachmentFrame.SetBinding(BindingContextProperty, new Binding("."));
 
                         attachmentFrame.BindingContextChanged += (sender, e) =>
                         {

@@ -310,12 +310,18 @@ namespace AndroidHost
             {
                 return;
             }
-            Print(true);
-            _closed = true;
-            _poll?.Dispose();
-            _out.WriteLine(message);
-            _out.Flush();
-            _looper.Quit();
+            try
+            {
+                Print(true);
+            }
+            finally
+            {
+                _closed = true;
+                _poll?.Dispose();
+                _out.WriteLine(message);
+                _out.Flush();
+                _looper.Quit();
+            }
         }
     }
 }

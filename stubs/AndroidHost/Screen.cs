@@ -105,8 +105,15 @@ namespace AndroidHost
                     string placeholder = (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder;
                     string shown = (input as Entry)?.IsPassword == true ? new string('*', input.Text?.Length ?? 0) : input.Text;
                     bool empty = string.IsNullOrEmpty(placeholder) && string.IsNullOrEmpty(shown);
-                    lines.Add("[" + (string.IsNullOrEmpty(placeholder) ? "" : placeholder + ": ") + (empty ? "_" : shown) + "]" + (input.IsFocused ? "*" : ""));
-                    Action focus = () => input.Focus();
+                    lines.Add("[" + (string.IsNullOrEmpty(placeholder) ? "" : placeholder + ": ") + (empty ? "_" : shown) + "]" + (input.IsFocused ? "*" : "") + (input.IsEnabled ? "" : " (off)"));
+                    // A disabled box takes no focus, as on Android.
+                    Action focus = () =>
+                    {
+                        if (input.IsEnabled)
+                        {
+                            input.Focus();
+                        }
+                    };
                     AddTarget(placeholder, focus);
                     AddTarget(empty ? "_" : input.Text, focus);
                     return;
@@ -169,6 +176,11 @@ namespace AndroidHost
             {
                 lines.Add("(refreshing)");
             }
+            // The list's header and footer stand above and below its rows.
+            if (list.HeaderElement != null)
+            {
+                Visit(list.HeaderElement, null, lines);
+            }
             var items = list.TemplatedItems;
             if (list.IsGroupingEnabled)
             {
@@ -192,6 +204,10 @@ namespace AndroidHost
                     var cell = items[i];
                     VisitCell(cell, () => list.NotifyRowTapped(index, cell), lines, "- ");
                 }
+            }
+            if (list.FooterElement != null)
+            {
+                Visit(list.FooterElement, null, lines);
             }
         }
 

@@ -25,6 +25,7 @@ namespace ApprovalCenter.DependencyImpl
             if (!string.IsNullOrEmpty(token))
             {
                 DataModel.Token = token;
+                DataModel.SessionId = "";
                 // The authentication popup is closed before the main page is replaced with the
                 // home page.
                 await App.Current.MainPage.Navigation.PopPopupAsync();

@@ -212,10 +212,10 @@ namespace ApprovalCenter.ViewModel
                                     if (CountDetails.ErrorID.ToString() == "222")
                                     {
                                         await CommonAlerts.ShowAlert(CountDetails.Message?.ToString(), 2000);
-                                        // Replacing MainPage discards the whole navigation stack.
-                                        // The loop still goes on with the remaining apps
-                                        // afterwards.
+                                        // Replacing MainPage discards the whole navigation stack,
+                                        // and the remaining apps are not asked.
                                         Application.Current.MainPage = new NavigationPage(new PinAuthentication.Views.MainPinPage(false));
+                                        break;
                                     }
                                     
                                 }

@@ -95,9 +95,9 @@ namespace AndroidHost
             _poll = new Timer(_ => _looper.Post(__ => Print(false), null), null, 100, 100);
         }
 
-        void Command(string line, Action done)
+        void Command(string raw, Action done)
         {
-            line = line.Trim();
+            string line = raw.Trim();
             if (_closed || line.Length == 0)
             {
                 done();
@@ -106,6 +106,11 @@ namespace AndroidHost
             int space = line.IndexOf(' ');
             string verb = space < 0 ? line : line.Substring(0, space);
             string argument = space < 0 ? "" : line.Substring(space + 1).Trim();
+            if (verb == "type")
+            {
+                // Keys are typed as written, spaces before them too.
+                argument = raw.TrimStart().Substring(space + 1).TrimEnd('\r');
+            }
             _out.WriteLine("> " + line);
             switch (verb)
             {

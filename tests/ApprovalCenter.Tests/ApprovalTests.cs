@@ -103,8 +103,9 @@ namespace ApprovalCenter.Tests
             world.Phone.WaitFor("<Reject>");
             world.Phone.Tap("Reject");
             world.Phone.WaitFor("[Comments are mandatory for Rejection: ]");
+            world.TypeInto("Comments are mandatory for Rejection", " ");
             world.Phone.Tap("Confirm");
-            world.TypeInto("Comments are mandatory for Rejection", "Not enough cover");
+            world.Phone.Type("Not enough cover");
             world.Phone.WaitFor("[Comments are mandatory for Rejection: Not enough cover]*");
             Assert.Empty(world.State.Decisions);
             world.Phone.Tap("Confirm");

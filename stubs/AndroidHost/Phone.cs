@@ -109,7 +109,8 @@ namespace AndroidHost
             if (verb == "type")
             {
                 // Keys are typed as written, spaces before them too.
-                argument = raw.TrimStart().Substring(space + 1).TrimEnd('\r');
+                string keys = raw.TrimStart().TrimEnd('\r');
+                argument = keys.Length > 4 ? keys.Substring(5) : "";
             }
             _out.WriteLine("> " + line);
             switch (verb)

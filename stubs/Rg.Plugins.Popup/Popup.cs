@@ -87,15 +87,11 @@ namespace Rg.Plugins.Popup.Services
 
         public IReadOnlyList<PopupPage> PopupStack => _stack.ToList();
 
-        /// <summary>Raised after every push or pop, so a screen can show the change.</summary>
-        public event EventHandler Changed;
-
         public Task PushAsync(PopupPage page, bool animate = true)
         {
             page.Parent = Application.Current;
             _stack.Add(page);
             page.SendAppearing();
-            Changed?.Invoke(this, EventArgs.Empty);
             return Task.CompletedTask;
         }
 
@@ -105,7 +101,11 @@ namespace Rg.Plugins.Popup.Services
             {
                 throw new InvalidOperationException("There is no popup to pop.");
             }
-            return RemovePageAsync(_stack[_stack.Count - 1], animate);
+            var page = _stack[_stack.Count - 1];
+            _stack.Remove(page);
+            page.SendDisappearing();
+            page.Parent = null;
+            return Task.CompletedTask;
         }
 
         public async Task PopAllAsync(bool animate = true)
@@ -114,17 +114,6 @@ namespace Rg.Plugins.Popup.Services
             {
                 await PopAsync(animate);
             }
-        }
-
-        public Task RemovePageAsync(PopupPage page, bool animate = true)
-        {
-            if (_stack.Remove(page))
-            {
-                page.SendDisappearing();
-                page.Parent = null;
-                Changed?.Invoke(this, EventArgs.Empty);
-            }
-            return Task.CompletedTask;
         }
     }
 }

@@ -1,7 +1,7 @@
 // Part of AndroidHost, which stands in for the Android device and OS (none exists here): the
 // phone itself. It starts the activity that 002's code marks MainLauncher, as Android does, runs
 // the app's UI thread, shows the screen as text whenever it changes, and takes a person's
-// commands: tap TEXT, type TEXT, back, refresh, quit.
+// commands: tap TEXT, type TEXT, delete N, back, refresh, quit.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -119,11 +119,19 @@ namespace AndroidHost
                     Tap(argument);
                     break;
                 case "type":
+                case "delete":
                     _looper.PostWhenIdle(() =>
                     {
                         if (_focused is InputView)
                         {
-                            TypeFrom(argument, 0, done);
+                            if (verb == "type")
+                            {
+                                TypeFrom(argument, 0, done);
+                            }
+                            else
+                            {
+                                Delete(int.TryParse(argument, out int times) ? times : 1, done);
+                            }
                             return;
                         }
                         _out.WriteLine("No entry has the focus: tap one first.");
@@ -147,7 +155,7 @@ namespace AndroidHost
                     done();
                     return;
                 default:
-                    _out.WriteLine("Commands: tap TEXT, type TEXT, back, refresh, quit");
+                    _out.WriteLine("Commands: tap TEXT, type TEXT, delete N, back, refresh, quit");
                     break;
             }
             _looper.Post(_ => Print(true), null);
@@ -196,6 +204,34 @@ namespace AndroidHost
                 input.Text = (input.Text ?? "") + text[index];
             }
             _looper.PostWhenIdle(() => TypeFrom(text, index + 1, done));
+        }
+
+        /// <summary>The keyboard's delete key, pressed times times on the focused entry: a Del
+        /// key-down event to its renderer's view where it has one, as Android sends it; else the
+        /// entry loses its last character.</summary>
+        void Delete(int times, Action done)
+        {
+            var input = _focused as InputView;
+            if (times <= 0 || input == null)
+            {
+                if (input == null)
+                {
+                    _out.WriteLine("No entry has the focus any more.");
+                }
+                Print(true);
+                done();
+                return;
+            }
+            var view = Platform.GetRenderer(input)?.View;
+            if (view != null)
+            {
+                view.DispatchKeyEvent(new Android.Views.KeyEvent(Android.Views.KeyEventActions.Down, Android.Views.Keycode.Del));
+            }
+            else if (!string.IsNullOrEmpty(input.Text))
+            {
+                input.Text = input.Text.Substring(0, input.Text.Length - 1);
+            }
+            _looper.PostWhenIdle(() => Delete(times - 1, done));
         }
 
         /// <summary>Called for each element drawn: its renderer is made once, as Android makes

@@ -80,6 +80,8 @@ namespace AndroidHost
 
         public void Type(string text) => Send("type " + text);
 
+        public void Delete(int times) => Send("delete " + times);
+
         public void Back() => Send("back");
 
         public void Refresh() => Send("refresh");

@@ -19,6 +19,7 @@ namespace ApprovalCenter.Tests
     public sealed partial class World : IDisposable
     {
         public const string Asha = "asha.rao@example.com";
+        public const string Vikram = "vikram.shah@example.com";
 
         public WebApplication Server { get; private set; }
         public string Address { get; private set; }

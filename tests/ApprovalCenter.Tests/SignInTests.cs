@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace ApprovalCenter.Tests
@@ -40,14 +41,24 @@ namespace ApprovalCenter.Tests
             world.Phone.WaitFor("Enter OTP");
             world.Phone.Tap("Change E-mail ID");
             world.Phone.WaitFor("[E-mail ID: " + World.Asha + "]");
-            world.Phone.Tap("Submit");
-            string first = world.Otp(World.Asha);
+            world.Phone.Tap(World.Asha);
+            world.Phone.Delete(World.Asha.Length);
+            world.SubmitEmail(World.Vikram);
+            string first = world.Otp(World.Vikram);
             world.EnterOtp(first == "000000" ? "111111" : "000000");
             world.Sees("Invalid OTP. Please enter the OTP sent to your e-mail.");
             world.Phone.Tap("Resend OTP");
             world.Phone.WaitUntil(s => world.State.Mails.Count == 3 && s.Contains("[_]"), "a new OTP page");
-            Assert.NotEqual(first, world.Otp(World.Asha));
-            world.EnterOtp(world.Otp(World.Asha));
+            string otp = world.Otp(World.Vikram);
+            Assert.NotEqual(first, otp);
+            Assert.Equal(World.Vikram, world.State.Mails.Last().To);
+            // A wrong last digit taken back: the box empties and the focus goes back a box.
+            world.TypeInto("_", otp.Substring(0, 5) + (otp[5] == '0' ? "1" : "0"));
+            world.Phone.Delete(1);
+            world.Phone.WaitFor("[" + otp[4] + "]*  [_]");
+            world.Phone.Type(otp.Substring(4));
+            world.Phone.WaitFor("[" + otp[5] + "]*");
+            world.Phone.Tap("Verify");
             world.Phone.WaitFor("New PIN");
         }
 

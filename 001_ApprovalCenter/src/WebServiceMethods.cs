@@ -200,9 +200,10 @@ namespace ApprovalCenter
                 {
                     response = await rstClient.GetServiceResponse<ApplicationDetailsResponse>(reqInfo);
 
-                    // Old rows are cleared before reinsert so the table mirrors the server list;
-                    // an empty server list leaves it empty.
-                    await App.conn.ExecuteAsync("DELETE FROM Approvals");
+                    // Old rows are cleared before reinsert, once the server has sent a list, so the
+                    // table mirrors it; an empty server list leaves it empty.
+                    if (response?.Tuple != null)
+                        await App.conn.ExecuteAsync("DELETE FROM Approvals");
                     if (response.Tuple.Count > 0)
                     {
                         var appDetails = response.Tuple.Select(x => new Approvals
@@ -243,10 +244,10 @@ namespace ApprovalCenter
         public static async Task GetSession()
         {
             SessionDetailsResponse response = await GenerateSession();
-            if (response != null)
+            // A reply without session details (a refused session) leaves the session empty, so the
+            // next call gets the server's refusal.
+            if (response?.Tuple?.sessionDetails != null)
             {
-                // Reads sessionDetails before its null check below, so a missing sessionDetails
-                // throws out of this method.
                 ApprovalCenter.Model.DataModel.SessionId = response.Tuple.sessionDetails.sessionID;
                 ApprovalCenter.Model.DataModel.FullName = response.Tuple.EmpName;
                 ApprovalCenter.Model.DataModel.Token = response.Token;
@@ -381,12 +382,12 @@ namespace ApprovalCenter
                 }
                 else if (isChange)
                 {
-                    // Clears configuration for every app, not just this one, so other apps refetch
-                    // on their next request only if isChange is still set.
-                    await App.conn.ExecuteAsync("DELETE FROM Tuple");
                     response = await rstClient.GetServiceResponse<ApprovalListConfiguration>(reqInfo);
                     if (response.Tuple != null && response.ErrorID == 1)
                     {
+                        // Clears configuration for every app, not just this one, so other apps
+                        // refetch on their next request only if isChange is still set.
+                        await App.conn.ExecuteAsync("DELETE FROM Tuple");
                         response.Tuple.AppId = requestObj.AppID;
                         tpl = response.Tuple;
                         await App.conn.InsertWithChildrenAsync(tpl);

@@ -164,7 +164,15 @@ namespace ApprovalCenter.Tests
         public void ExpiredSessionGoesBackToSignInWhereANewSignInWorks()
         {
             using var world = new World();
-            world.SignInAsAsha();
+            // A sign-in whose session the server refuses goes back to the PIN page.
+            world.Register(World.Asha, "1234");
+            var asha = world.State.Data.Approvers.Single(a => a.EmailID == World.Asha);
+            world.State.Data.Approvers.Remove(asha);
+            world.Login("1234");
+            world.Phone.WaitFor("Your session has expired. Please login again.");
+            world.State.Data.Approvers.Add(asha);
+            world.Login("1234");
+            world.HomeWithCounts();
             string address = world.Address;
             world.StopServer();
             world.StartServer(address);

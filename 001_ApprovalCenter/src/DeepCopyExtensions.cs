@@ -41,8 +41,8 @@ namespace ApprovalCenter
         }
 
         /// <summary>
-        /// Requires every copied reference type to have a public parameterless constructor and
-        /// settable properties, because copying goes through Activator and SetValue.
+        /// Requires every copied reference type to have a public parameterless constructor, because
+        /// copying goes through Activator; only settable properties are copied, through SetValue.
         /// </summary>
         public static T DeepCopy<T>(this T obj)
         {
@@ -57,12 +57,14 @@ namespace ApprovalCenter
 
             if (IsValueType(type)) { return obj; }
 
-            // Collections and arrays are not copied element by element; only their properties are,
-            // via this same path.
+            // A list's items are copied one by one below; its other properties go through this same
+            // path.
             var resultObj = Activator.CreateInstance(type);
 
             foreach (var prop in type.GetRuntimeProperties())
             {
+                // Read-only and indexed properties (a list's Count and items) cannot be copied here.
+                if (!prop.CanWrite || prop.GetIndexParameters().Length > 0) { continue; }
                 // get property value
                 if (IsValueType(prop.PropertyType))
                 {
@@ -73,6 +75,10 @@ namespace ApprovalCenter
                     // Recurses per property, so a cyclic object graph never terminates.
                     prop.SetValue(resultObj, DeepCopy<object>(prop.GetValue(obj)));
                 }
+            }
+            if (obj is System.Collections.IList list)
+            {
+                foreach (var item in list) { ((System.Collections.IList)resultObj).Add(ObjectDeepCopy(item)); }
             }
 
             return resultObj;

@@ -36,9 +36,9 @@ namespace ApprovalCenter.Data
 
         public ApprovalCenterLocalDatabase()
         {
-            // Table creation is started without waiting and its errors are discarded, so a query
-            // can run before the tables exist.
-            InitializeAsync().SafeFireAndForget(false);
+            // Table creation finishes before the constructor returns, so a query never runs before
+            // the tables exist, and its errors reach the caller.
+            InitializeAsync().GetAwaiter().GetResult();
         }
 
 

@@ -474,7 +474,7 @@ namespace ApprovalCenter
                         requestContent.Add(stream, "files");
                         RequestResponse = await client.PostAsync(fullEndpointUrl, requestContent);
                     }
-                    else if (RequestResponse.StatusCode != System.Net.HttpStatusCode.OK && RequestResponse.StatusCode != System.Net.HttpStatusCode.Created && RequestResponse.StatusCode != System.Net.HttpStatusCode.Accepted && RequestResponse.StatusCode != System.Net.HttpStatusCode.Unauthorized)
+                    if (RequestResponse.StatusCode != System.Net.HttpStatusCode.OK && RequestResponse.StatusCode != System.Net.HttpStatusCode.Created && RequestResponse.StatusCode != System.Net.HttpStatusCode.Accepted && RequestResponse.StatusCode != System.Net.HttpStatusCode.Unauthorized)
                     {
                         response = new T();
                         var responseData = response as BaseResponse;
@@ -486,7 +486,7 @@ namespace ApprovalCenter
                         return response;
                     }
 
-                    // In this overload, known methods reach this line whatever status came back.
+                    // In this overload, a 401 reaches this line as well as the success statuses.
                     LastServiceCallTime = DateTime.Now;
                     if (theRequest.HttpMethod == HttpMethod.FILE_UPLOAD || theRequest.HttpMethod == HttpMethod.FILE_DOWNLOAD)
                     {
@@ -1129,7 +1129,7 @@ namespace ApprovalCenter
         /// <summary>
         /// Copies a stream into a byte array in 16 KB chunks. For example, a 40 KB stream takes
         /// reads of 16, 16 and 8 KB, and a fourth read returns 0 and ends the loop. If a read
-        /// throws, the 16,384-byte scratch buffer is returned instead, so the result is never null.
+        /// throws, the error goes to the caller, so a partly read body is never taken as the file.
         /// </summary>
         public static byte[] ReadFully(Stream input)
         {
@@ -1148,7 +1148,7 @@ namespace ApprovalCenter
             }
             catch (Exception ex)
             {
-                return buffer;
+                throw;
             }
         }
 

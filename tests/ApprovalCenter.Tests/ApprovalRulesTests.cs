@@ -1,4 +1,11 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
+using ApprovalCenter.Business.EnumRepository;
+using ApprovalCenter.Data;
+using ApprovalCenter.Model.ServiceModel;
 using Xunit;
 
 namespace ApprovalCenter.Tests
@@ -128,6 +135,43 @@ namespace ApprovalCenter.Tests
             var decision = world.DecisionOn("EX-6001");
             Assert.False(decision.Approved);
             Assert.Equal("", decision.Comments);
+        }
+
+        [Fact]
+        public void DeepCopyCopiesAModelWithAListOfRows()
+        {
+            var original = new ApplicationDetailsResponse { ErrorID = 1, Tuple = new List<Approvals> { new Approvals { AppID = "2", AppName = "LMS" } } };
+            var copy = original.DeepCopy();
+            Assert.NotSame(original.Tuple[0], copy.Tuple.Single());
+            Assert.Equal(("2", "LMS", 1), (copy.Tuple[0].AppID, copy.Tuple[0].AppName, copy.ErrorID));
+        }
+
+        [Fact]
+        public void LocalDatabaseAnswersAQueryAtOnceOnAFreshInstall()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "approvalcenter-db-" + Guid.NewGuid().ToString("N"));
+            string before = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Directory.CreateDirectory(data);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            try
+            {
+                Assert.Empty(new ApprovalCenterLocalDatabase().GetTableData().Result);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", before);
+                Directory.Delete(data, true);
+            }
+        }
+
+        [Fact]
+        public void UserProfileCallMarksAnErrorStatusAsAFailure()
+        {
+            using var world = new World();
+            App.AppEnvironment = AppEnvironment.Production;
+            var client = new RestApiClient { ApiUrlBase = world.Address };
+            var reply = client.GetServiceResponse<BaseResponse>(new RequestInfo { Endpoint = "/Files/none.png", HttpMethod = HttpMethod.GET }, new UserProfile { EmailId = World.Asha, VerificationCode = "1" }).Result;
+            Assert.Equal((HttpStatusCode.NotFound, 0), (reply.HttpStatusCode, reply.StatusCode));
         }
     }
 }

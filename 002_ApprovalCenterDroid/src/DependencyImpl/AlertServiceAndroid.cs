@@ -13,7 +13,7 @@ namespace ApprovalCenter.Droid.DependencyImpl
 		public event EventHandler Action;
 		public void ShowAlert(string title, string message, string OKTest)
 		{
-			var alertDialog = new global::Android.App.AlertDialog.Builder(global::Android.App.Application.Context);
+			var alertDialog = new global::Android.App.AlertDialog.Builder(global::Xamarin.Forms.Forms.Context);
 			alertDialog.SetTitle(title);
 			alertDialog.SetMessage(message);
 			// Not cancelable, so the dialog closes only through the OK button.

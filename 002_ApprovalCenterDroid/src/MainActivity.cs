@@ -286,7 +286,7 @@ namespace ApprovalCenter.Droid
 
             // The corner radius is reduced by the thickest padding side in pixels, so the clip
             // curve follows the inner edge.
-            float roundedCornerRadius = (float)br.Element.CornerRadius - br.Context.ToPixels((float)br.Element.Padding.ThickestSide());
+            float roundedCornerRadius = br.Context.ToPixels(br.Element.CornerRadius) - br.Context.ToPixels((float)br.Element.Padding.ThickestSide());
             int viewCanvasWidth = br.Width;
             int viewCanvasHeight = br.Height;
             // The clip rectangle is the area inside the view's current padding.

@@ -57,20 +57,20 @@ namespace ApprovalCenter.Droid.DependencyImpl
                 pathToNewFile = Path.Combine(fileLocation, Path.GetFileName(url));
                 if (CrossConnectivity.Current.IsConnected)
                 {
-                    webClient.OpenRead(url);
+                    webClient.OpenRead(url).Close();
                     TotalBytes = Convert.ToInt64(webClient.ResponseHeaders["Content-Length"]);
                     ID = _ID;
                     await webClient.DownloadFileTaskAsync(new Uri(url), pathToNewFile);
                 }
                 else
                 {
-                    OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false, ID));
+                    OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false, _ID));
                 }
             }
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
-                OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false, ID));
+                OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false, _ID));
             }
         }
 
@@ -93,7 +93,7 @@ namespace ApprovalCenter.Droid.DependencyImpl
                 pathToNewFile_indivisual = Path.Combine(fileLocation, Path.GetFileName(url));
                 if (CrossConnectivity.Current.IsConnected)
                 {
-                    webClient.OpenRead(url);
+                    webClient.OpenRead(url).Close();
                     TotalBytes = Convert.ToInt64(webClient.ResponseHeaders["Content-Length"]);
                     await webClient.DownloadFileTaskAsync(new Uri(url), pathToNewFile_indivisual);
                 }
@@ -129,20 +129,20 @@ namespace ApprovalCenter.Droid.DependencyImpl
                 pathToNewFile_new = Path.Combine(fileLocation, Path.GetFileName(url));
                 if (CrossConnectivity.Current.IsConnected)
                 {
-                    webClient.OpenRead(url);
+                    webClient.OpenRead(url).Close();
                     TotalBytes = Convert.ToInt64(webClient.ResponseHeaders["Content-Length"]);
                     ID = _ID;
                     await webClient.DownloadFileTaskAsync(new Uri(url), pathToNewFile_new);
                 }
                 else
                 {
-                    OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false, ID));
+                    OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false, _ID));
                 }
             }
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
-                OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false, ID));
+                OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false, _ID));
             }
         }
 
@@ -273,7 +273,7 @@ namespace ApprovalCenter.Droid.DependencyImpl
             {
                 OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false, ID));
                 webClient.DownloadProgressChanged -= WebClient_DownloadProgressChanged;
-                webClient.DownloadFileCompleted -= Completed;
+                webClient.DownloadFileCompleted -= CompletedIndivisualApp;
             }
         }
 
@@ -291,12 +291,12 @@ namespace ApprovalCenter.Droid.DependencyImpl
                 {
                     OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false, ID));
                     webClient.DownloadProgressChanged -= WebClient_DownloadProgressChanged;
-                    webClient.DownloadFileCompleted -= Completed;
+                    webClient.DownloadFileCompleted -= Completed_new;
                 }
                 else if (e.Cancelled)
                 {
                     webClient.DownloadProgressChanged -= WebClient_DownloadProgressChanged;
-                    webClient.DownloadFileCompleted -= Completed;
+                    webClient.DownloadFileCompleted -= Completed_new;
                     webClient = new WebClient();
                     webClient.Dispose();
                 }
@@ -306,7 +306,7 @@ namespace ApprovalCenter.Droid.DependencyImpl
                     {
                         OnFileDownloaded?.Invoke(this, new DownloadEventArgs(true, ID));
                         webClient.DownloadProgressChanged -= WebClient_DownloadProgressChanged;
-                        webClient.DownloadFileCompleted -= Completed;
+                        webClient.DownloadFileCompleted -= Completed_new;
                         iPorgress = 0;
                         await Task.Delay(3000);
                         Java.IO.File file = new Java.IO.File(pathToNewFile_new);
@@ -339,7 +339,7 @@ namespace ApprovalCenter.Droid.DependencyImpl
             {
                 OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false, ID));
                 webClient.DownloadProgressChanged -= WebClient_DownloadProgressChanged;
-                webClient.DownloadFileCompleted -= Completed;
+                webClient.DownloadFileCompleted -= Completed_new;
             }
         }
 
@@ -354,8 +354,8 @@ namespace ApprovalCenter.Droid.DependencyImpl
                 webClient.CancelAsync();
                 webClient.DownloadProgressChanged -= WebClient_DownloadProgressChanged;
                 webClient.DownloadFileCompleted -= Completed;
-                webClient = new WebClient();
                 webClient.Dispose();
+                webClient = new WebClient();
             }
             catch (Exception ex)
             {

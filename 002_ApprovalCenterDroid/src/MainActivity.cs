@@ -34,6 +34,7 @@ namespace ApprovalCenter.Droid
     {
         public static readonly int PickImageId = 1000;
         public static string AdvertisingId;
+        public static Task AdvertisingIdLookup;
         public static Context CurrentContext;
 
         public static new MainActivity Current { get; private set; }
@@ -74,8 +75,8 @@ namespace ApprovalCenter.Droid
                 SegmentedControlRenderer.Init();
 
                 // Not awaited; AdvertisingId stays null until the background lookup finishes, so
-                // early readers may see null.
-                SetAdvertisingID();
+                // early readers may see null unless they await AdvertisingIdLookup.
+                AdvertisingIdLookup = SetAdvertisingID();
 
                 CurrentContext = ApplicationContext; 
 
@@ -139,7 +140,7 @@ namespace ApprovalCenter.Droid
             }
         }
 
-        public async void SetAdvertisingID()
+        public async Task SetAdvertisingID()
         {
             try
             {

@@ -9,7 +9,7 @@ namespace ApprovalCenter.Droid.DependencyImpl
     {
         public async Task<string> GetIdentifier()
         {
-            await Task.Delay(1000);
+            await MainActivity.AdvertisingIdLookup;
             return MainActivity.AdvertisingId;
         }
     }

@@ -24,7 +24,7 @@ namespace ApprovalCenter.Droid.DependencyImpl
             }
             catch(Exception ex)
             {
-                return null;
+                throw;
             }
         }
     }

@@ -76,7 +76,17 @@ namespace ApprovalCenter.Tests
         {
             using var world = new World();
             world.DecidedElsewhere("TC-1001", "SA-5001");
-            world.SignInAsAsha();
+            // A phone in French, whose short day names take four characters ("lun.").
+            string language = System.Environment.GetEnvironmentVariable("LC_ALL");
+            System.Environment.SetEnvironmentVariable("LC_ALL", "fr_FR.UTF-8");
+            try
+            {
+                world.SignInAsAsha();
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("LC_ALL", language);
+            }
             world.OpenList("LMS");
             string details = world.OpenFirstDetails();
             Assert.Contains("Leave Type  :  Casual Leave", details);
@@ -98,6 +108,7 @@ namespace ApprovalCenter.Tests
             details = world.OpenFirstDetails();
             Assert.Contains("Status  :  Emp AdjSubmitted", details);
             Assert.Contains("Code review", details);
+            Assert.Contains("lun." + System.Environment.NewLine + "09-nov.", details);
             Assert.Contains("Incorrect Hours", details);
             Assert.Contains("Total Hours  39", details);
             Assert.DoesNotContain("R-1102", details);

@@ -52,21 +52,21 @@ namespace ApprovalCenter.Controls
                     {
 
                         // This runs once per day, but every pass assigns the same nine columns, so
-                        // the result is one fixed layout. Star columns hold content (1 day, 3
-                        // project/task, 5 hours, 7 daily total). The narrow absolute columns
-                        // between them hold the vertical lines added below.
+                        // the result is one fixed layout, the header's columns. Star columns hold
+                        // content (1 day, 3 project/task, 5 hours, 7 daily total). The narrow
+                        // absolute columns between them hold the vertical lines added below.
                         tableGrid.ColumnDefinitions = new ColumnDefinitionCollection()
                        {
-                       new ColumnDefinition  { Width= new GridLength(1,GridUnitType.Star)},
-                       new ColumnDefinition  { Width= new GridLength(1.1 ,GridUnitType.Absolute)},
-                       new ColumnDefinition  { Width= new GridLength(1.1,GridUnitType.Star)},
-                        new ColumnDefinition { Width= new GridLength(4,GridUnitType.Absolute)},
+                       new ColumnDefinition  { Width= new GridLength(1,GridUnitType.Absolute)},
+                       new ColumnDefinition  { Width= new GridLength(1.1 ,GridUnitType.Star)},
+                       new ColumnDefinition  { Width= new GridLength(1.1,GridUnitType.Absolute)},
+                        new ColumnDefinition { Width= new GridLength(5.1,GridUnitType.Star)},
                       
-                        new ColumnDefinition  { Width= new GridLength(1,GridUnitType.Star)},
                         new ColumnDefinition  { Width= new GridLength(1,GridUnitType.Absolute)},
                         new ColumnDefinition  { Width= new GridLength(1,GridUnitType.Star)},
-                        new ColumnDefinition { Width= new GridLength(1,GridUnitType.Absolute)},
-                          new ColumnDefinition { Width= new GridLength(1,GridUnitType.Star)},
+                        new ColumnDefinition  { Width= new GridLength(1,GridUnitType.Absolute)},
+                        new ColumnDefinition { Width= new GridLength(1,GridUnitType.Star)},
+                          new ColumnDefinition { Width= new GridLength(1,GridUnitType.Absolute)},
 
                    
                        };
@@ -146,13 +146,11 @@ namespace ApprovalCenter.Controls
                             // The parsed date is re-rendered as "ddd dd-MMM" in the current
                             // culture, so it can be split into a day-name line and a date line.
                             string formattedDate = String.Format("{0:ddd dd-MMM}", arr);
-                            String firstPart = formattedDate.Substring(0, 3);
-                            int dayCount = 4;
-                            // The day name plus its space takes 4 characters. For "Mon 05-Feb" (10
-                            // characters) this gives Substring(4, 6) = "05-Feb". The code assumes
-                            // the abbreviated day name is exactly 3 characters, which holds for
-                            // the invariant culture used above.
-                            int length =formattedDate.Length- 4;
+                            String firstPart = String.Format("{0:ddd}", arr);
+                            int dayCount = firstPart.Length + 1;
+                            // The day name plus its space, whatever its length in the culture. For
+                            // "Mon 05-Feb" (10 characters) this gives Substring(4, 6) = "05-Feb".
+                            int length =formattedDate.Length- dayCount;
                             string restPart = formattedDate.Substring(dayCount, length);
 
 
@@ -161,10 +159,13 @@ namespace ApprovalCenter.Controls
                             mDate.Text = restPart;
                             Date.Children.Add(mDate);
 
-                            // The two date labels stack vertically in column 1. The
+                            // The two date labels stack vertically in column 1, once per day. The
                             // bottom-anchored line added next shares the same cell and acts as
                             // that day's bottom border.
-                            tableGrid.Children.Add(Date, 1, i);
+                            if (j == 0)
+                            {
+                                tableGrid.Children.Add(Date, 1, i);
+                            }
 
                             //hrzline
                             StackLayout hrzLine = new StackLayout() { HorizontalOptions = LayoutOptions.FillAndExpand };
@@ -175,7 +176,10 @@ namespace ApprovalCenter.Controls
                                 HorizontalOptions = LayoutOptions.FillAndExpand,
                                 Color = Color.FromHex("#CCCCCC"),
                             });
-                            tableGrid.Children.Add(hrzLine, 1, i);
+                            if (j == 0)
+                            {
+                                tableGrid.Children.Add(hrzLine, 1, i);
+                            }
 
                             // PrjCode
                             Label PrjCode = new Label()

@@ -124,7 +124,7 @@ namespace ApprovalCenter.ViewModel
                 if (_submitApprovalRequest != value)
                 {
                     _submitApprovalRequest = value;
-                    OnPropertyChanged("submitApprovalRequest");
+                    OnPropertyChanged("SubmitApprovalRequest");
                 }
             }
         }

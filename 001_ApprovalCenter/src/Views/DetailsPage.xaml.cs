@@ -34,8 +34,7 @@ namespace ApprovalCenter.Views
         private string _requestID;
         public static ObservableCollection<HoursWorkedItems> HoursWorkedTableList { get; set; }
         /// <summary>
-        /// Static, and assigned only for "Time Card" pages. Other pages send whichever value an
-        /// earlier Time Card page left in it.
+        /// Static; set from the row for "Time Card" pages and cleared for the others.
         /// </summary>
         public static string Status;
         public string header { get; set; }
@@ -47,6 +46,7 @@ namespace ApprovalCenter.Views
                 UCNavigation.HeaderTitle = Header;
                 BindingContext = new DetailsPageViewModel(); ;
                 ObjdetailsPageViewModel = BindingContext as DetailsPageViewModel;
+                Status = null;
                 if (Header == "Time Card")
                 {
                     // The status argument must be an ApprovalItem for a "Time Card" header. Any
@@ -124,7 +124,7 @@ namespace ApprovalCenter.Views
                         HorizontalOptions = LayoutOptions.FillAndExpand,
                         VerticalOptions = LayoutOptions.FillAndExpand,
                         Orientation = StackOrientation.Vertical,
-                        BackgroundColor = Color.FromHex("{AppThemeBinding Dark =#262525, Light=#ffffff}"),
+                        BackgroundColor = AppInfo.RequestedTheme == AppTheme.Light ? Color.FromHex("#ffffff") : Color.FromHex("#262525"),
                         Padding = new Thickness(5, 10, 5, 10)
                     };
 
@@ -132,7 +132,7 @@ namespace ApprovalCenter.Views
                     {
                         VerticalOptions = LayoutOptions.FillAndExpand,
                         Margin = new Thickness(10, -10, 10, 10),
-                        BackgroundColor = Color.FromHex("{AppThemeBinding Dark =#262525, Light=#ffffff}"),
+                        BackgroundColor = AppInfo.RequestedTheme == AppTheme.Light ? Color.FromHex("#ffffff") : Color.FromHex("#262525"),
                         Padding = new Thickness(10, 10, 10, 20)
 
                     };
@@ -465,10 +465,14 @@ namespace ApprovalCenter.Views
                         // The buttons appear only after a successful layout.
                         StackApproveReject.IsVisible = true;
                     }
-                    else if (data.ErrorID.ToString()== "222")
+                    else if (data != null && data.ErrorID.ToString()== "222")
                     {
                         await CommonAlerts.ShowAlert(data.Message.ToString(), 2000);
                         Application.Current.MainPage = new NavigationPage(new MainPinPage(false));
+                    }
+                    else if (data != null)
+                    {
+                        await CommonAlerts.ShowAlert(data.Message.ToString(), 2000);
                     }
                     await CommonAlerts.HideLodingPopup();
                     data = null;
@@ -495,18 +499,22 @@ namespace ApprovalCenter.Views
 
         void EditorText_Changed(object sender, TextChangedEventArgs e)
         {
-            // Reject is enabled first. The branches below turn it off again for empty text, text
-            // with leading whitespace, or the literal "Comment is mandatory".
+            // Reject is enabled first. The branches below turn it off again for empty text (also
+            // after trimming) or the literal "Comment is mandatory".
             RejectBtn.IsEnabled = true;
             RejectBtn.BackgroundColor = Color.FromHex("#0571AC");
             var editor = sender as Editor;
             Regex regex = new Regex(@"^\s+");
             // Leading whitespace is detected before trimming. Writing the trimmed text back raises
-            // TextChanged again. For example, "  ok" first disables Reject, then the second pass
-            // sees "ok" with no leading space and leaves Reject enabled.
+            // TextChanged again, and that second pass decides Reject's state, so this pass stops.
+            // For example, "  ok" becomes "ok" and the second pass leaves Reject enabled.
             bool haveLeadingWhiteSpace = regex.IsMatch(editor.Text);
             var txt = editor.Text.TrimStart();
             editor.Text = txt;
+            if (haveLeadingWhiteSpace)
+            {
+                return;
+            }
 
             // Text exactly equal to "Comment is mandatory" disables Reject. Any other text is
             // stored as the reject comment.

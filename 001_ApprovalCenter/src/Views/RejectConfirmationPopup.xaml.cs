@@ -77,9 +77,14 @@ namespace ApprovalCenter.Views
                 ConfirmButtonFrame.IsEnabled = true;
                 // Writing the trimmed text back raises TextChanged again. That nested pass sees no
                 // leading whitespace and leaves the text unchanged, so it stops there and decides
-                // the final button state. For example, "  ok" becomes "ok" and Confirm is enabled.
+                // the final button state, and this pass returns after it. For example, "  ok"
+                // becomes "ok" and Confirm is enabled.
                 ApprovalDataListPage.Rejectcomment = EditorComment.Text.TrimStart();
                 EditorComment.Text = ApprovalDataListPage.Rejectcomment;
+                if (isValid)
+                {
+                    return;
+                }
                 ConfirmButtonFrame.BackgroundColor = Color.FromHex("#1072AB");
                 if (!EditorComment.Text.Equals("Comment are mandatory for rejection"))
                 {

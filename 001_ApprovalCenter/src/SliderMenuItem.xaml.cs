@@ -304,12 +304,12 @@ namespace ApprovalCenter
 
             else if (propertyName == VersionNumberVisibleProperty.PropertyName)
             {
-                SliderMeunVersionName.IsVisible = false;
+                SliderMeunVersionName.IsVisible = VersionNumberVisible;
             }
             else if (propertyName == IsBoldTitleProperty.PropertyName)
             {
-                Label_SliderMenuItem.FontAttributes = FontAttributes.Bold;
-                Label_SliderMenuItem.Style = Application.Current.Resources["LblBold14"] as Style;
+                Label_SliderMenuItem.FontAttributes = IsBoldTitle ? FontAttributes.Bold : FontAttributes.None;
+                Label_SliderMenuItem.Style = Application.Current.Resources[IsBoldTitle ? "LblBold14" : "LblReg14"] as Style;
             }
 
 

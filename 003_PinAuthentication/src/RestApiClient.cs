@@ -154,17 +154,18 @@ namespace PinAuthentication
                 string resource = client.BaseAddress?.ToString() + theRequest.Endpoint;
 
                 // 49,999,999 bytes is the most a buffered response may hold. Larger bodies make
-                // the read throw, and the catch below reports it.
-                client.MaxResponseContentBufferSize = 49999999;
+                // the read throw, and the catch below reports it. HttpClient takes a setting only
+                // before its first request, so a later call on this instance sets only a change.
+                if (client.MaxResponseContentBufferSize != 49999999) client.MaxResponseContentBufferSize = 49999999;
 
                 if (Timeout != null)
                 {
-                    client.Timeout = Timeout.Value;
+                    if (client.Timeout != Timeout.Value) client.Timeout = Timeout.Value;
                 }
                 else
                 {
                     // With no Timeout set, a request waits at most 30 seconds.
-                    client.Timeout = TimeSpan.FromSeconds(30);
+                    if (client.Timeout != TimeSpan.FromSeconds(30)) client.Timeout = TimeSpan.FromSeconds(30);
                 }
 
 
@@ -174,7 +175,8 @@ namespace PinAuthentication
                     foreach (KeyValuePair<string, string> pair in theRequest.AdditionalRequestHeaders)
                     {
                         // Headers added to DefaultRequestHeaders go on every later request this
-                        // client sends, not just this one.
+                        // client sends, not just this one; a header sent again replaces its value.
+                        client.DefaultRequestHeaders.Remove(pair.Key);
                         client.DefaultRequestHeaders.Add(pair.Key, pair.Value);
                     }
                 }
@@ -183,6 +185,8 @@ namespace PinAuthentication
                 string sessiontoken = ServiceConstants.ServiceUsername + ":" + ServiceConstants.ServicePassword;
                 sessiontoken = Convert.ToBase64String(Encoding.Default.GetBytes(sessiontoken));
 
+                client.DefaultRequestHeaders.Remove("Ocp-Apim-Subscription-Key");
+                client.DefaultRequestHeaders.Remove("Ocp-Apim-Trace");
                 if (AppEnvironment == AppEnvironment.Development || AppEnvironment == AppEnvironment.UAT)
                 {
                     // The subscription key and trace flag are Azure API Management headers. The
@@ -421,15 +425,15 @@ namespace PinAuthentication
             {
                 string resource = theRequest.Endpoint;
 
-                client.MaxResponseContentBufferSize = 49999999;
+                if (client.MaxResponseContentBufferSize != 49999999) client.MaxResponseContentBufferSize = 49999999;
 
                 if (Timeout != null)
                 {
-                    client.Timeout = Timeout.Value;
+                    if (client.Timeout != Timeout.Value) client.Timeout = Timeout.Value;
                 }
                 else
                 {
-                    client.Timeout = TimeSpan.FromSeconds(30);
+                    if (client.Timeout != TimeSpan.FromSeconds(30)) client.Timeout = TimeSpan.FromSeconds(30);
                 }
 
                 string sessiontoken = string.Format("{0}:{1}", ServiceConstants.ServerUsernameForceFullyUpdate, ServiceConstants.ServerPasswordForceFullyUpdate);
@@ -448,12 +452,13 @@ namespace PinAuthentication
                 }
                 catch (TaskCanceledException)
                 {
-                    // A timeout only sets the shared flag here. Other send errors are dropped
-                    // without being reported.
+                    // A timeout only sets the shared flag here. Other send errors are not reported
+                    // and end the call with the default result.
                     PinDataModel.IsTaskCanceled = true;
                 }
                 catch (Exception)
                 {
+                    return response;
                 }
                 finally
                 {
@@ -516,23 +521,24 @@ namespace PinAuthentication
             try
             {
                 string resource = client.BaseAddress?.ToString() + theRequest.Endpoint;
-                client.MaxResponseContentBufferSize = 49999999;
+                if (client.MaxResponseContentBufferSize != 49999999) client.MaxResponseContentBufferSize = 49999999;
 
                 if (Timeout != null)
                 {
-                    TimeSpan.FromSeconds(60);
+                    if (client.Timeout != Timeout.Value) client.Timeout = Timeout.Value;
 
                 }
                 else
                 {
                     // When no Timeout is set, this overload waits up to 80 seconds, longer than
                     // the typed overloads' 30.
-                    client.Timeout = TimeSpan.FromSeconds(80);
+                    if (client.Timeout != TimeSpan.FromSeconds(80)) client.Timeout = TimeSpan.FromSeconds(80);
                 }
                 if (theRequest.AdditionalRequestHeaders != null)
                 {
                     foreach (KeyValuePair<string, string> pair in theRequest.AdditionalRequestHeaders)
                     {
+                        client.DefaultRequestHeaders.Remove(pair.Key);
                         client.DefaultRequestHeaders.Add(pair.Key, pair.Value);
                     }
                 }
@@ -540,9 +546,9 @@ namespace PinAuthentication
 
                 string sessiontoken = ServiceConstants.ServiceUsername + ":" + ServiceConstants.ServicePassword;
                 sessiontoken = Convert.ToBase64String(Encoding.Default.GetBytes(sessiontoken));
-                // Adds a Basic Authorization header through DefaultRequestHeaders, so it applies
-                // to every later request on this client.
-                client.DefaultRequestHeaders.Add("Authorization", "Basic " + sessiontoken);
+                // Sets the Basic Authorization header on DefaultRequestHeaders, replacing any
+                // earlier value, so it applies to every later request on this client.
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", sessiontoken);
 
 
                 const string contentType = "application/json";
@@ -682,20 +688,21 @@ namespace PinAuthentication
             try
             {
                 string resource = client.BaseAddress?.ToString() + theRequest.Endpoint;
-                client.MaxResponseContentBufferSize = 49999999;
+                if (client.MaxResponseContentBufferSize != 49999999) client.MaxResponseContentBufferSize = 49999999;
 
                 if (Timeout != null)
                 {
-                    client.Timeout = Timeout.Value;
+                    if (client.Timeout != Timeout.Value) client.Timeout = Timeout.Value;
                 }
                 else
                 {
-                    client.Timeout = TimeSpan.FromSeconds(30);
+                    if (client.Timeout != TimeSpan.FromSeconds(30)) client.Timeout = TimeSpan.FromSeconds(30);
                 }
                 if (theRequest.AdditionalRequestHeaders != null)
                 {
                     foreach (KeyValuePair<string, string> pair in theRequest.AdditionalRequestHeaders)
                     {
+                        client.DefaultRequestHeaders.Remove(pair.Key);
                         client.DefaultRequestHeaders.Add(pair.Key, pair.Value);
                     }
                 }
@@ -869,26 +876,28 @@ namespace PinAuthentication
             {
                 string resource = client.BaseAddress?.ToString() + theRequest.Endpoint;
 
-                client.MaxResponseContentBufferSize = 49999999;
+                if (client.MaxResponseContentBufferSize != 49999999) client.MaxResponseContentBufferSize = 49999999;
 
                 if (Timeout != null)
                 {
-                    client.Timeout = Timeout.Value;
+                    if (client.Timeout != Timeout.Value) client.Timeout = Timeout.Value;
                 }
                 else
                 {
-                    client.Timeout = TimeSpan.FromSeconds(30);
+                    if (client.Timeout != TimeSpan.FromSeconds(30)) client.Timeout = TimeSpan.FromSeconds(30);
                 }
 
                 if (theRequest.AdditionalRequestHeaders != null)
                 {
                     foreach (KeyValuePair<string, string> pair in theRequest.AdditionalRequestHeaders)
                     {
+                        client.DefaultRequestHeaders.Remove(pair.Key);
                         client.DefaultRequestHeaders.Add(pair.Key, pair.Value);
                     }
                 }
                 // X-Authorization comes from the static AccessToken, so every instance sends
                 // whatever token was stored last. An empty token is sent as an empty header.
+                client.DefaultRequestHeaders.Remove("X-Authorization");
                 client.DefaultRequestHeaders.Add("X-Authorization", AccessToken);
 
                 // The form content type applies to PUT and file-download bodies in this overload
@@ -904,7 +913,7 @@ namespace PinAuthentication
                             RequestResponse = await client.GetAsync(resource);
                             break;
                         case HttpMethod.POST:
-                            content = new StringContent(theRequest.RequestBody, Encoding.UTF8, contentType);
+                            content = new StringContent(theRequest.RequestBody ?? "", Encoding.UTF8, contentType);
                             // FormUrlEncodedContent escapes keys and values. For example, {"a":"1
                             // 2"} becomes "a=1+2".
                             FormUrlEncodedContent form = new FormUrlEncodedContent(AdditionalRequestHeaders);
@@ -1067,9 +1076,8 @@ namespace PinAuthentication
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
-                // On a read error this returns the 16,384-byte scratch buffer, not the bytes read
-                // so far, so callers get an array of that fixed length.
-                return buffer;
+                // A read error goes on to the caller, so a partial download is never written.
+                throw;
             }
         }
 

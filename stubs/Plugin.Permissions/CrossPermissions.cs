@@ -1,5 +1,5 @@
 // Stand-in for the Plugin.Permissions package, which is not served here: the device answers
-// Granted to every permission that is checked or requested.
+// Granted to every permission that is checked or requested, so it never has a rationale to show.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -42,6 +42,13 @@ namespace Plugin.Permissions
         public Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions)
         {
             return Task.FromResult(permissions.ToDictionary(p => p, p => PermissionStatus.Granted));
+        }
+
+        /// <summary>Android shows a rationale only for a permission that was denied and may be
+        /// asked again; this device never denies one.</summary>
+        public Task<bool> ShouldShowRequestPermissionRationaleAsync(Permission permission)
+        {
+            return Task.FromResult(false);
         }
     }
 }

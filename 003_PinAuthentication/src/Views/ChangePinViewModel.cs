@@ -4,7 +4,9 @@ using PinAuthentication.Model.ServiceModel;
 using PinAuthentication.Models;
 using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;
+using Rg.Plugins.Popup.Services;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
@@ -56,8 +58,8 @@ namespace PinAuthentication.Views
 
         /// <summary>
         /// IsButtonEnabled is the re-entry guard: it is cleared before any await and set back on
-        /// every handled branch, so a second tap while a request runs does nothing. If an exception
-        /// reaches the catch, it stays false and the button stays dead.
+        /// every branch, so a second tap while a request runs does nothing. An exception that reaches
+        /// the catch also closes the loading popup.
         /// </summary>
         private async void ChangePinClickAsync()
         {
@@ -162,6 +164,12 @@ namespace PinAuthentication.Views
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                // The loading popup, if it is still up, goes, and the button works again.
+                if (PopupNavigation.Instance.PopupStack.LastOrDefault() is AuthLoadingPopup)
+                {
+                    await _navigation.PopPopupAsync();
+                }
+                IsButtonEnabled = true;
             }
         }
 

@@ -6,7 +6,9 @@ using PinAuthentication.Models;
 using PinAuthentication.Service.NavigationService;
 using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;
+using Rg.Plugins.Popup.Services;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Windows.Input;
@@ -103,8 +105,8 @@ namespace PinAuthentication.Views
         async void ForgotPinClickAsync()
         {
             // The enabled flag guards against double taps, because the command itself never
-            // disables the control. If an exception is caught below, the flag stays false and the
-            // link stays dead until the view model is recreated.
+            // disables the control. An exception caught below closes the loading popup and sets
+            // the flag back.
             if (IsForgotPinEnabled)
             {
                 try
@@ -154,8 +156,7 @@ namespace PinAuthentication.Views
                             PinDataModel.IsForgotRequest = response.Data.IsForgotRequest;
                         }
                         // PageNumber selects the next step. Convert.ToInt32 of a null value gives
-                        // 0, and a non-numeric string throws, which ends up in the catch and
-                        // leaves the link disabled.
+                        // 0, and a non-numeric string throws, which ends up in the catch.
                         NavigateAuthPage.NavigateTo(Convert.ToInt32(response.PageNumber));
                         IsForgotPinEnabled = true;
                         PinDataModel.IsForgotPINEnabled = true;
@@ -169,14 +170,19 @@ namespace PinAuthentication.Views
                 catch (Exception ex)
                 {
                     Crashes.TrackError(ex);
+                    // The loading popup, if it is still up, goes, and the link works again.
+                    if (PopupNavigation.Instance.PopupStack.LastOrDefault() is AuthLoadingPopup)
+                    {
+                        await _navigation.PopPopupAsync();
+                    }
+                    IsForgotPinEnabled = true;
                 }
             }
         }
 
         async void LoginClickAsync()
         {
-            // Same double-tap guard as forgot PIN. A caught exception leaves the login button
-            // disabled.
+            // Same double-tap guard as forgot PIN, set back by the catch too.
             if (IsLoginButtonEnabled)
             {
                 try
@@ -251,6 +257,12 @@ namespace PinAuthentication.Views
                 catch (Exception ex)
                 {
                     Crashes.TrackError(ex);
+                    // The loading popup, if it is still up, goes, and the button works again.
+                    if (PopupNavigation.Instance.PopupStack.LastOrDefault() is AuthLoadingPopup)
+                    {
+                        await _navigation.PopPopupAsync();
+                    }
+                    IsLoginButtonEnabled = true;
                 }
             }
         }

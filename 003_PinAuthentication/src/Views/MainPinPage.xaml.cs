@@ -53,17 +53,10 @@ namespace PinAuthentication.Views
                 request.DeviceID = devId;
                 request.DevicePlatform = devicePlatForm;
                 var response = await WebServiceMethods.DeviceVerificationAsync(request);
-                // A null response counts as an untrusted device only the first time, when
-                // IsAuthorized is false. After that the flag is true and a null response offers a
-                // retry instead.
+                // A null response means no reply came, so it offers a retry; an untrusted device
+                // is known only from a reply (below).
                 if (response == null)
                 {
-                    if (!PinDataModel.IsAuthorized)
-                    {
-                        PinDataModel.IsAuthorized = true;
-                        UntrustedDeviceMsg();
-                        return;
-                    }
                     // Retry goes to SetFirstPage, not DisplayLoginPage, so the second attempt uses
                     // the first-page routing.
                     await ShowMessage("Approval Center", "Unable to connect to server.Please try again later", "Retry", () =>
@@ -118,8 +111,8 @@ namespace PinAuthentication.Views
         }
 
         /// <summary>
-        /// A denied result asks again recursively with no limit, so a permanent denial keeps
-        /// prompting.
+        /// A denied result asks again while Android would still show the request, so a permanent
+        /// denial ends the prompting.
         /// </summary>
         public async Task RequestPhonePermissions()
         {
@@ -141,7 +134,7 @@ namespace PinAuthentication.Views
             {
                 if (res.Value != PermissionStatus.Granted)
                 {
-                    if (res.Key == Permission.Phone)
+                    if (res.Key == Permission.Phone && await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Phone))
                     {
                         await RequestPhonePermissions();
                     }

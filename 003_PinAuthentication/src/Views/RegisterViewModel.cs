@@ -4,7 +4,9 @@ using PinAuthentication.Models;
 using PinAuthentication.Service.NavigationService;
 using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;
+using Rg.Plugins.Popup.Services;
 using System;
+using System.Linq;
 using System.Net.Mail;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -58,10 +60,11 @@ namespace PinAuthentication.Views
             try
             {
                 // MailAddress throws on null, empty or malformed input; the catch turns that into
-                // false. The regex then requires a 2 or 3 character final label, and the address
-                // must parse back to exactly the typed text, so display-name forms are rejected.
+                // false. The regex then requires a final label of at least 2 characters, and the
+                // address must parse back to exactly the typed text, so display-name forms are
+                // rejected.
                 var address = new MailAddress(email);
-                Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+                Regex regex = new Regex(@"^([\w\.\-\+]+)@([\w\-]+)((\.(\w){2,})+)$");
                 if (regex.IsMatch(email))
                     return address.Address == email;
                 else
@@ -129,7 +132,7 @@ namespace PinAuthentication.Views
                                         PinDataModel.IsGenericLogin = response.Data.IsGenericLogin;
                                     }
                                     // Convert.ToInt32 throws on a non-numeric page number; the
-                                    // catch then logs it and the button stays disabled.
+                                    // catch then logs it and enables the button again.
                                     NavigateAuthPage.NavigateTo(Convert.ToInt32(response.PageNumber));
                                     IsButtonEnabled = true;
                                 }
@@ -155,6 +158,12 @@ namespace PinAuthentication.Views
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                // The loading popup, if it is still up, goes, and the button works again.
+                if (PopupNavigation.Instance.PopupStack.LastOrDefault() is AuthLoadingPopup)
+                {
+                    await _navigation.PopPopupAsync();
+                }
+                IsButtonEnabled = true;
             }
         }
 

@@ -212,10 +212,11 @@ namespace PinAuthentication.Controls
                     {
                         // Keeps one character when a second is typed into a filled box: the first
                         // occurrence of the old text is removed. For old "3" and new "37", index
-                        // is 0 and "7" remains. Assigning Text raises TextChanged again, this time
-                        // with a single character.
-                        var index = entry.Text.IndexOf(e.OldTextValue);
-                        Pin1.Text = entry.Text.Remove(index, 1);
+                        // is 0 and "7" remains; several characters in an empty box keep the first.
+                        // Assigning Text raises TextChanged again, this time with a single
+                        // character.
+                        var index = entry.Text.IndexOf(e.OldTextValue ?? "");
+                        Pin1.Text = string.IsNullOrEmpty(e.OldTextValue) ? entry.Text.Substring(0, 1) : entry.Text.Remove(index, 1);
                     }
                     isTextChanged = true;
                     Pin2.Focus();
@@ -246,8 +247,8 @@ namespace PinAuthentication.Controls
                 {
                     if (e.NewTextValue.Length > 1)
                     {
-                        var index = entry.Text.IndexOf(e.OldTextValue);
-                        Pin2.Text = entry.Text.Remove(index, 1);
+                        var index = entry.Text.IndexOf(e.OldTextValue ?? "");
+                        Pin2.Text = string.IsNullOrEmpty(e.OldTextValue) ? entry.Text.Substring(0, 1) : entry.Text.Remove(index, 1);
                     }
                     isTextChanged = true;
 
@@ -284,8 +285,8 @@ namespace PinAuthentication.Controls
                 {
                     if (e.NewTextValue.Length > 1)
                     {
-                        var index = entry.Text.IndexOf(e.OldTextValue);
-                        Pin3.Text = entry.Text.Remove(index, 1);
+                        var index = entry.Text.IndexOf(e.OldTextValue ?? "");
+                        Pin3.Text = string.IsNullOrEmpty(e.OldTextValue) ? entry.Text.Substring(0, 1) : entry.Text.Remove(index, 1);
                     }
                     isTextChanged = true;
 
@@ -317,8 +318,8 @@ namespace PinAuthentication.Controls
                 {
                     if (e.NewTextValue.Length > 1)
                     {
-                        var index = entry.Text.IndexOf(e.OldTextValue);
-                        Pin4.Text = entry.Text.Remove(index, 1);
+                        var index = entry.Text.IndexOf(e.OldTextValue ?? "");
+                        Pin4.Text = string.IsNullOrEmpty(e.OldTextValue) ? entry.Text.Substring(0, 1) : entry.Text.Remove(index, 1);
                     }
                     isTextChanged = true;
 
@@ -350,8 +351,8 @@ namespace PinAuthentication.Controls
                 {
                     if (e.NewTextValue.Length > 1)
                     {
-                        var index = entry.Text.IndexOf(e.OldTextValue);
-                        Pin5.Text = entry.Text.Remove(index, 1);
+                        var index = entry.Text.IndexOf(e.OldTextValue ?? "");
+                        Pin5.Text = string.IsNullOrEmpty(e.OldTextValue) ? entry.Text.Substring(0, 1) : entry.Text.Remove(index, 1);
                     }
                     isTextChanged = true;
 
@@ -385,8 +386,8 @@ namespace PinAuthentication.Controls
                 {
                     if (e.NewTextValue.Length > 1)
                     {
-                        var index = entry.Text.IndexOf(e.OldTextValue);
-                        Pin6.Text = entry.Text.Remove(index, 1);
+                        var index = entry.Text.IndexOf(e.OldTextValue ?? "");
+                        Pin6.Text = string.IsNullOrEmpty(e.OldTextValue) ? entry.Text.Substring(0, 1) : entry.Text.Remove(index, 1);
                     }
 
                     EntryText = Pin1.Text + Pin2.Text + Pin3.Text + Pin4.Text + Pin5.Text + Pin6.Text;

@@ -258,7 +258,8 @@ namespace PinAuthentication.Controls
         /// <summary>
         /// Each box keeps one character. If the new text is longer than one character, the first
         /// occurrence of the old text is removed. For example, old "3" and new "37" leaves "7", so
-        /// the latest keystroke replaces the earlier digit.
+        /// the latest keystroke replaces the earlier digit. Several characters in an empty box keep
+        /// the first.
         /// </summary>
         private void Pin1_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -267,13 +268,12 @@ namespace PinAuthentication.Controls
                 Entry entry = sender as Entry;
                 if (!string.IsNullOrEmpty(entry.Text))
                 {
-                    // When OldTextValue is null or empty, IndexOf returns 0 and the first
-                    // character is dropped. A null OldTextValue makes IndexOf throw, and the catch
-                    // block logs it.
+                    // When OldTextValue is null or empty, several characters arrived at once (a
+                    // paste or autofill), and the box keeps the first of them.
                     if (e.NewTextValue.Length > 1)
                     {
-                        int index = entry.Text.IndexOf(e.OldTextValue);
-                        Pin1.Text = entry.Text.Remove(index, 1);
+                        int index = entry.Text.IndexOf(e.OldTextValue ?? "");
+                        Pin1.Text = string.IsNullOrEmpty(e.OldTextValue) ? entry.Text.Substring(0, 1) : entry.Text.Remove(index, 1);
                     }
                     // This flag must be set before focus moves, because the Focus call fires this
                     // box's Unfocused handler.
@@ -304,8 +304,8 @@ namespace PinAuthentication.Controls
                 {
                     if (e.NewTextValue.Length > 1)
                     {
-                        int index = entry.Text.IndexOf(e.OldTextValue);
-                        Pin2.Text = entry.Text.Remove(index, 1);
+                        int index = entry.Text.IndexOf(e.OldTextValue ?? "");
+                        Pin2.Text = string.IsNullOrEmpty(e.OldTextValue) ? entry.Text.Substring(0, 1) : entry.Text.Remove(index, 1);
                     }
                     isTextChanged = true;
                     if (e.NewTextValue.Length > 0)
@@ -339,8 +339,8 @@ namespace PinAuthentication.Controls
                 {
                     if (e.NewTextValue.Length > 1)
                     {
-                        int index = entry.Text.IndexOf(e.OldTextValue);
-                        Pin3.Text = entry.Text.Remove(index, 1);
+                        int index = entry.Text.IndexOf(e.OldTextValue ?? "");
+                        Pin3.Text = string.IsNullOrEmpty(e.OldTextValue) ? entry.Text.Substring(0, 1) : entry.Text.Remove(index, 1);
                     }
                     isTextChanged = true;
                     if (e.NewTextValue.Length > 0)
@@ -375,8 +375,8 @@ namespace PinAuthentication.Controls
                 {
                     if (e.NewTextValue.Length > 1)
                     {
-                        int index = entry.Text.IndexOf(e.OldTextValue);
-                        Pin4.Text = entry.Text.Remove(index, 1);
+                        int index = entry.Text.IndexOf(e.OldTextValue ?? "");
+                        Pin4.Text = string.IsNullOrEmpty(e.OldTextValue) ? entry.Text.Substring(0, 1) : entry.Text.Remove(index, 1);
                     }
                     IsEntryCompleted = true;
                     EntryText = Pin1.Text + Pin2.Text + Pin3.Text + Pin4.Text;

@@ -1,10 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using PinAuthentication;
 using PinAuthentication.Encryption;
+using PinAuthentication.Model.ServiceModel;
+using PinAuthentication.Models;
 using Xunit;
 
 namespace ApprovalCenter.Tests
@@ -47,6 +52,43 @@ namespace ApprovalCenter.Tests
             Assert.Equal("1234", OpenSslDecrypt(first, "secret"));
             Assert.Equal("1234", OpenSslDecrypt(second, "secret"));
             Assert.ThrowsAny<CryptographicException>(() => OpenSslDecrypt(first, "other"));
+        }
+
+        [Fact]
+        public void EmailCheckTakesAPlusAndLongTopLevelDomains()
+        {
+            var register = new PinAuthentication.Views.RegisterViewModel("Registration", null, null);
+            Assert.True(register.IsValidEmail("asha.rao+approvals@example.com"));
+            Assert.True(register.IsValidEmail("asha.rao@example.info"));
+            Assert.False(register.IsValidEmail("asha.rao"));
+        }
+
+        /// <summary>The PIN service's client used as WebServiceMethods uses it (a 30-second
+        /// Timeout), twice per overload on one instance, against the replacement server. The
+        /// server's address is read once per process; no other test here reads it.</summary>
+        [Fact]
+        public async System.Threading.Tasks.Task RestApiClientServesRepeatedCallsOnOneInstance()
+        {
+            using var world = new World();
+            Environment.SetEnvironmentVariable("APPROVALCENTER_SERVER", world.Address);
+            var client = new PinAuthentication.RestApiClient { Timeout = TimeSpan.FromSeconds(30) };
+            var crypto = new Cryptography();
+            var request = new PinAuthentication.RequestInfo
+            {
+                Endpoint = "/RegisterAndVerifyDevice",
+                HttpMethod = PinAuthentication.HttpMethod.POST,
+                RequestBody = JSONParser.SerialiseObject(new DeviceVerificationReq { DeviceID = crypto.OpenSSLEncrypt("rules-phone", PinDataModel.PublicKey), DevicePlatform = crypto.OpenSSLEncrypt("Android", PinDataModel.PublicKey) })
+            };
+            string id = (await client.GetServiceResponse<DeviceVerificationResp>(request)).UniqueID;
+            Assert.Equal(id, (await client.GetServiceResponse<DeviceVerificationResp>(request))?.UniqueID);
+            Assert.Single(client.RequestResponse.RequestMessage.Headers.GetValues("Ocp-Apim-Subscription-Key"));
+            Assert.Contains(id, await client.GetServiceResponse(request));
+            Assert.Contains(id, await client.GetServiceResponse(request));
+            // The form overload sends its pairs whatever RequestBody holds; the server takes JSON only.
+            var form = await client.GetServiceResponse<LoginResp>(new PinAuthentication.RequestInfo { Endpoint = "/SignIN", HttpMethod = PinAuthentication.HttpMethod.POST }, new Dictionary<string, string> { { "UniqueID", id } });
+            Assert.Equal(HttpStatusCode.UnsupportedMediaType, form?.HttpStatusCode);
+            // A download whose stream fails gives no bytes to write.
+            Assert.ThrowsAny<InvalidDataException>(() => PinAuthentication.RestApiClient.ReadFully(new GZipStream(new MemoryStream(new byte[64]), CompressionMode.Decompress)));
         }
 
         /// <summary>OpenSSL `enc -d -aes-256-cbc -md md5`: EVP_BytesToKey with MD5, one round.</summary>

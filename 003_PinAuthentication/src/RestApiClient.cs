@@ -223,13 +223,16 @@ namespace PinAuthentication
                             {
                                 // HttpClient signals a timeout as TaskCanceledException. The
                                 // shared flag lets callers tell a timeout apart from other
-                                // failures, which are only reported.
+                                // failures, which are only reported. Either ends the call, so
+                                // an earlier reply on this instance is not read as this one's.
                                 Crashes.TrackError(ex);
                                 PinDataModel.IsTaskCanceled = true;
+                                return response;
                             }
                             catch (Exception ex)
                             {
                                 Crashes.TrackError(ex);
+                                return response;
                             }
                             finally
                             {
@@ -452,9 +455,10 @@ namespace PinAuthentication
                 }
                 catch (TaskCanceledException)
                 {
-                    // A timeout only sets the shared flag here. Other send errors are not reported
-                    // and end the call with the default result.
+                    // A timeout also sets the shared flag. A send error is not reported and ends
+                    // the call with the default result.
                     PinDataModel.IsTaskCanceled = true;
+                    return response;
                 }
                 catch (Exception)
                 {
@@ -569,9 +573,11 @@ namespace PinAuthentication
                             catch (TaskCanceledException)
                             {
                                 PinDataModel.IsTaskCanceled = true;
+                                return response;
                             }
                             catch (Exception)
                             {
+                                return response;
                             }
                             break;
                         case HttpMethod.PUT:
@@ -726,9 +732,11 @@ namespace PinAuthentication
                             catch (TaskCanceledException)
                             {
                                 PinDataModel.IsTaskCanceled = true;
+                                return response;
                             }
                             catch (Exception)
                             {
+                                return response;
                             }
                             break;
                         case HttpMethod.PUT:

@@ -84,6 +84,11 @@ namespace ApprovalCenter.Tests
             Assert.Single(client.RequestResponse.RequestMessage.Headers.GetValues("Ocp-Apim-Subscription-Key"));
             Assert.Contains(id, await client.GetServiceResponse(request));
             Assert.Contains(id, await client.GetServiceResponse(request));
+            // With the server gone, a call fails instead of reading the last reply again.
+            string address = world.Address;
+            world.StopServer();
+            Assert.Null(await client.GetServiceResponse<DeviceVerificationResp>(request));
+            world.StartServer(address);
             // The form overload sends its pairs whatever RequestBody holds; the server takes JSON only.
             var form = await client.GetServiceResponse<LoginResp>(new PinAuthentication.RequestInfo { Endpoint = "/SignIN", HttpMethod = PinAuthentication.HttpMethod.POST }, new Dictionary<string, string> { { "UniqueID", id } });
             Assert.Equal(HttpStatusCode.UnsupportedMediaType, form?.HttpStatusCode);

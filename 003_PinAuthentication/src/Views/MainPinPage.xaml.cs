@@ -53,10 +53,17 @@ namespace PinAuthentication.Views
                 request.DeviceID = devId;
                 request.DevicePlatform = devicePlatForm;
                 var response = await WebServiceMethods.DeviceVerificationAsync(request);
-                // A null response means no reply came, so it offers a retry; an untrusted device
-                // is known only from a reply (below).
+                // A null response counts as an untrusted device only the first time, when
+                // IsAuthorized is false. After that the flag is true and a null response offers a
+                // retry instead.
                 if (response == null)
                 {
+                    if (!PinDataModel.IsAuthorized)
+                    {
+                        PinDataModel.IsAuthorized = true;
+                        UntrustedDeviceMsg();
+                        return;
+                    }
                     // Retry goes to SetFirstPage, not DisplayLoginPage, so the second attempt uses
                     // the first-page routing.
                     await ShowMessage("Approval Center", "Unable to connect to server.Please try again later", "Retry", () =>

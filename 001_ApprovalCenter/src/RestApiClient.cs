@@ -160,16 +160,17 @@ namespace ApprovalCenter
             {
                 string fullEndpointUrl = ApiUrlBase + theRequest.Endpoint;
                 // This is a cap of 49,999,999 bytes, just under 50 MB, on any buffered response
-                // body.
-                client.MaxResponseContentBufferSize = 49999999;
+                // body. HttpClient takes a setting only before its first request, so a later call
+                // on this instance sets only a change.
+                if (client.MaxResponseContentBufferSize != 49999999) client.MaxResponseContentBufferSize = 49999999;
                 if (Timeout.HasValue)
                 {
                     // A caller-set Timeout wins. Otherwise the limit is 60 seconds.
-                    client.Timeout = Timeout.Value;
+                    if (client.Timeout != Timeout.Value) client.Timeout = Timeout.Value;
                 }
                 else
                 {
-                    client.Timeout = TimeSpan.FromSeconds(60);
+                    if (client.Timeout != TimeSpan.FromSeconds(60)) client.Timeout = TimeSpan.FromSeconds(60);
                 }
                 if (theRequest.AdditionalRequestHeaders != null)
                 {
@@ -177,12 +178,15 @@ namespace ApprovalCenter
                     {
                         // Each entry is added to DefaultRequestHeaders, so it applies to every
                         // request sent by this client, not only this one.
+                        client.DefaultRequestHeaders.Remove(key);
                         client.DefaultRequestHeaders.Add(key, theRequest.AdditionalRequestHeaders[key]);
                     }
                 }
 
                 // Each known environment sends a subscription key and the trace header.
                 // Development and UAT use the same key.
+                client.DefaultRequestHeaders.Remove("Ocp-Apim-Subscription-Key");
+                client.DefaultRequestHeaders.Remove("Ocp-Apim-Trace");
                 if (App.AppEnvironment == AppEnvironment.UAT)
                 {
                     client.DefaultRequestHeaders.Add("Ocp-Apim-Subscription-Key", "YOUR_DEV_UAT_SUBSCRIPTION_KEY");
@@ -220,12 +224,16 @@ namespace ApprovalCenter
                             catch (TaskCanceledException t)
                             {
                                 // A timeout or cancellation is recorded in
-                                // PinDataModel.IsTaskCanceled for the caller.
+                                // PinDataModel.IsTaskCanceled for the caller. Either failure ends
+                                // the call, so an earlier reply on this instance is not read as
+                                // this one's.
                                 PinDataModel.IsTaskCanceled = true;
+                                return response;
                             }
                             catch (Exception ex)
                             {
                                 //Going into this exception only if there is some server issue or some other network erros.In such cases TaskCanceled exception wont be thrown
+                                return response;
                             }
                             // The match is on the exact reason phrase text, not on the numeric
                             // status.
@@ -389,24 +397,27 @@ namespace ApprovalCenter
             try
             {
                 string fullEndpointUrl = ApiUrlBase + theRequest.Endpoint;
-                client.MaxResponseContentBufferSize = 49999999;
+                if (client.MaxResponseContentBufferSize != 49999999) client.MaxResponseContentBufferSize = 49999999;
                 if (Timeout.HasValue)
                 {
-                    client.Timeout = TimeSpan.FromSeconds(15);
+                    if (client.Timeout != TimeSpan.FromSeconds(15)) client.Timeout = TimeSpan.FromSeconds(15);
                 }
                 else
                 {
-                    client.Timeout = TimeSpan.FromSeconds(15);
+                    if (client.Timeout != TimeSpan.FromSeconds(15)) client.Timeout = TimeSpan.FromSeconds(15);
                 }
                 if (theRequest.AdditionalRequestHeaders != null)
                 {
                     foreach (string key in theRequest.AdditionalRequestHeaders.Keys)
                     {
+                        client.DefaultRequestHeaders.Remove(key);
                         client.DefaultRequestHeaders.Add(key, theRequest.AdditionalRequestHeaders[key]);
                     }
                 }
                 // The verification code and email travel as headers, not in the body.
+                client.DefaultRequestHeaders.Remove("PARAM_1");
                 client.DefaultRequestHeaders.Add("PARAM_1", userProfile.VerificationCode);
+                client.DefaultRequestHeaders.Remove("PARAM_2");
                 client.DefaultRequestHeaders.Add("PARAM_2", userProfile.EmailId);
                 // This sets Authorization on the shared client, replacing any earlier
                 // Authorization value.
@@ -551,19 +562,20 @@ namespace ApprovalCenter
             try
             {
                 string fullEndpointUrl = ApiUrlBase + theRequest.Endpoint;
-                client.MaxResponseContentBufferSize = 49999999;
+                if (client.MaxResponseContentBufferSize != 49999999) client.MaxResponseContentBufferSize = 49999999;
                 if (Timeout.HasValue)
                 {
                     var time = TimeSpan.FromSeconds(60);
                 }
                 else
                 {
-                    client.Timeout = TimeSpan.FromSeconds(80);
+                    if (client.Timeout != TimeSpan.FromSeconds(80)) client.Timeout = TimeSpan.FromSeconds(80);
                 }
                 if (theRequest.AdditionalRequestHeaders != null)
                 {
                     foreach (string key in theRequest.AdditionalRequestHeaders.Keys)
                     {
+                        client.DefaultRequestHeaders.Remove(key);
                         client.DefaultRequestHeaders.Add(key, theRequest.AdditionalRequestHeaders[key]);
                     }
                 }
@@ -588,10 +600,12 @@ namespace ApprovalCenter
                         catch (TaskCanceledException t)
                         {
                             PinDataModel.IsTaskCanceled = true;
+                            return response;
                         }
                         catch (Exception ex)
                         {
                             //Going into this exception only if there is some server issue or some other network erros.In such cases TaskCanceled exception wont be thrown
+                            return response;
                         }
                     }
                     else if (theRequest.HttpMethod == HttpMethod.PUT)
@@ -677,26 +691,31 @@ namespace ApprovalCenter
             try
             {
                 string fullEndpointUrl = ApiUrlBase + theRequest.Endpoint;
-                client.MaxResponseContentBufferSize = 49999999;
+                if (client.MaxResponseContentBufferSize != 49999999) client.MaxResponseContentBufferSize = 49999999;
                 if (Timeout.HasValue)
                 {
                     var time = TimeSpan.FromSeconds(60);
                 }
                 else
                 {
-                    client.Timeout = TimeSpan.FromSeconds(80);
+                    if (client.Timeout != TimeSpan.FromSeconds(80)) client.Timeout = TimeSpan.FromSeconds(80);
                 }
                 if (theRequest.AdditionalRequestHeaders != null)
                 {
                     foreach (string key in theRequest.AdditionalRequestHeaders.Keys)
                     {
+                        client.DefaultRequestHeaders.Remove(key);
                         client.DefaultRequestHeaders.Add(key, theRequest.AdditionalRequestHeaders[key]);
                     }
                 }
+                client.DefaultRequestHeaders.Remove("PARAM_1");
                 client.DefaultRequestHeaders.Add("PARAM_1", userDeviceModel.NTLoginID);
+                client.DefaultRequestHeaders.Remove("PARAM_4");
                 client.DefaultRequestHeaders.Add("PARAM_4", userDeviceModel.DeviceId);
+                client.DefaultRequestHeaders.Remove("PARAM_5");
                 client.DefaultRequestHeaders.Add("PARAM_5", userDeviceModel.DevicePlatform);
                 // The device token goes in its own header, apart from the numbered parameters.
+                client.DefaultRequestHeaders.Remove("X-DRT");
                 client.DefaultRequestHeaders.Add("X-DRT", userDeviceModel.DeviceToken);
 
                 string mediaType = "application/json";
@@ -717,10 +736,12 @@ namespace ApprovalCenter
                         catch (TaskCanceledException t)
                         {
                             PinDataModel.IsTaskCanceled = true;
+                            return response;
                         }
                         catch (Exception ex)
                         {
                             //Going into this exception only if there is some server issue or some other network erros.In such cases TaskCanceled exception wont be thrown
+                            return response;
                         }
                     }
                     else if (theRequest.HttpMethod == HttpMethod.PUT)
@@ -805,20 +826,21 @@ namespace ApprovalCenter
             try
             {
                 string fullEndpointUrl = ApiUrlBase + theRequest.Endpoint;
-                client.MaxResponseContentBufferSize = 49999999;
+                if (client.MaxResponseContentBufferSize != 49999999) client.MaxResponseContentBufferSize = 49999999;
                 if (Timeout.HasValue)
                 {
-                    client.Timeout = Timeout.Value;
+                    if (client.Timeout != Timeout.Value) client.Timeout = Timeout.Value;
                 }
                 else
                 {
                     // The default here is 30 seconds, not 60.
-                    client.Timeout = TimeSpan.FromSeconds(30);
+                    if (client.Timeout != TimeSpan.FromSeconds(30)) client.Timeout = TimeSpan.FromSeconds(30);
                 }
                 if (theRequest.AdditionalRequestHeaders != null)
                 {
                     foreach (string key in theRequest.AdditionalRequestHeaders.Keys)
                     {
+                        client.DefaultRequestHeaders.Remove(key);
                         client.DefaultRequestHeaders.Add(key, theRequest.AdditionalRequestHeaders[key]);
                     }
                 }
@@ -841,10 +863,12 @@ namespace ApprovalCenter
                             catch (TaskCanceledException t)
                             {
                                 PinDataModel.IsTaskCanceled = true;
+                                return response;
                             }
                             catch (Exception ex)
                             {
                                 //Going into this exception only if there is some server issue or some other network erros.In such cases TaskCanceled exception wont be thrown
+                                return response;
                             }
                             break;
 
@@ -971,23 +995,25 @@ namespace ApprovalCenter
             try
             {
                 string fullEndpointUrl = ApiUrlBase + theRequest.Endpoint;
-                client.MaxResponseContentBufferSize = 49999999;
+                if (client.MaxResponseContentBufferSize != 49999999) client.MaxResponseContentBufferSize = 49999999;
                 if (Timeout.HasValue)
                 {
-                    client.Timeout = Timeout.Value;
+                    if (client.Timeout != Timeout.Value) client.Timeout = Timeout.Value;
                 }
                 else
                 {
-                    client.Timeout = TimeSpan.FromSeconds(30);
+                    if (client.Timeout != TimeSpan.FromSeconds(30)) client.Timeout = TimeSpan.FromSeconds(30);
                 }
                 if (theRequest.AdditionalRequestHeaders != null)
                 {
                     foreach (string key in theRequest.AdditionalRequestHeaders.Keys)
                     {
+                        client.DefaultRequestHeaders.Remove(key);
                         client.DefaultRequestHeaders.Add(key, theRequest.AdditionalRequestHeaders[key]);
                     }
                 }
                 // AccessToken is static. An empty token is still sent as an empty header value.
+                client.DefaultRequestHeaders.Remove("X-Authorization");
                 client.DefaultRequestHeaders.Add("X-Authorization", AccessToken);
                 // Every StringContent in this method, including PUT and the download request,
                 // carries this form media type.
@@ -1011,10 +1037,12 @@ namespace ApprovalCenter
                             catch (TaskCanceledException t)
                             {
                                 PinDataModel.IsTaskCanceled = true;
+                                return response;
                             }
                             catch (Exception ex)
                             {
                                 //Going into this exception only if there is some server issue or some other network erros.In such cases TaskCanceled exception wont be thrown
+                                return response;
                             }
                             break;
 
@@ -1291,17 +1319,19 @@ namespace ApprovalCenter
                 {
                     fullEndpointUrl = ServiceConstants.EAS_BASE_URL_DEV + theRequest.Endpoint;
                 }
-                client.MaxResponseContentBufferSize = 49999999;
+                if (client.MaxResponseContentBufferSize != 49999999) client.MaxResponseContentBufferSize = 49999999;
                 if (Timeout.HasValue)
                 {
-                    client.Timeout = Timeout.Value;
+                    if (client.Timeout != Timeout.Value) client.Timeout = Timeout.Value;
                 }
                 else
                 {
-                    client.Timeout = TimeSpan.FromSeconds(30);
+                    if (client.Timeout != TimeSpan.FromSeconds(30)) client.Timeout = TimeSpan.FromSeconds(30);
                 }
                 var authData = string.Format("{0}:{1}", ServiceConstants.ServerUsernameForceFullyUpdate, ServiceConstants.ServerPasswordForceFullyUpdate);
                 var authHeaderValue = Convert.ToBase64String(Encoding.UTF8.GetBytes(authData));
+                client.DefaultRequestHeaders.Remove("Ocp-Apim-Subscription-Key");
+                client.DefaultRequestHeaders.Remove("Ocp-Apim-Trace");
                 if (App.AppEnvironment == AppEnvironment.UAT)
                 {
                     client.DefaultRequestHeaders.Add("Ocp-Apim-Subscription-Key", "YOUR_DEV_UAT_SUBSCRIPTION_KEY");

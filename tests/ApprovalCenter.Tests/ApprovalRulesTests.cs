@@ -176,13 +176,25 @@ namespace ApprovalCenter.Tests
         }
 
         [Fact]
-        public void UserProfileCallMarksAnErrorStatusAsAFailure()
+        public void RestApiClientServesRepeatedCallsAndMarksAnErrorStatusAsAFailure()
         {
             using var world = new World();
             App.AppEnvironment = AppEnvironment.Production;
             var client = new RestApiClient { ApiUrlBase = world.Address };
             var reply = client.GetServiceResponse<BaseResponse>(new RequestInfo { Endpoint = "/Files/none.png", HttpMethod = HttpMethod.GET }, new UserProfile { EmailId = World.Asha, VerificationCode = "1" }).Result;
             Assert.Equal((HttpStatusCode.NotFound, 0), (reply.HttpStatusCode, reply.StatusCode));
+
+            // One instance, as WebServiceMethods uses it, serves a second call with one key.
+            client = new RestApiClient { ApiUrlBase = world.Address, Timeout = TimeSpan.FromSeconds(30) };
+            var session = new RequestInfo { Endpoint = "/ApprovalCenter/GenerateSession", HttpMethod = HttpMethod.POST, RequestBody = "\"none\"" };
+            Assert.Equal(222, client.GetServiceResponse<SessionDetailsResponse>(session).Result.ErrorID);
+            Assert.Equal(222, client.GetServiceResponse<SessionDetailsResponse>(session).Result?.ErrorID);
+            Assert.Single(client.RequestResponse.RequestMessage.Headers.GetValues("Ocp-Apim-Subscription-Key"));
+            // With the server gone, a call fails instead of reading the last reply again.
+            string address = world.Address;
+            world.StopServer();
+            Assert.Null(client.GetServiceResponse<SessionDetailsResponse>(session).Result);
+            world.StartServer(address);
         }
     }
 }

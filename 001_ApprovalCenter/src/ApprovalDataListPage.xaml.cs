@@ -242,7 +242,7 @@ namespace ApprovalCenter
 
                         if (objAprrovalDataListViewModel.UIConfig.Tuple.IsSegmentRequired)
                         {
-                            SegmentControl.BackgroundColor = Color.FromHex("{AppThemeBinding Dark =#262525, Light=#FFFFFF}");
+                            SegmentControl.BackgroundColor = AppInfo.RequestedTheme == AppTheme.Light ? Color.White : Color.FromHex("#262525");
                             SegmentControl.BorderColor = Color.FromHex("#0070ad");
                             SegmentControl.TintColor =Color.FromHex("#0070ad");
                             SegmentControl.Margin = new Thickness(0, 10, 0, 0);
@@ -277,9 +277,9 @@ namespace ApprovalCenter
                                     rdoPriviousYear.Text = DataModel.UIConfigDataModel.Tuple.Year[0].ToString();
                                 }
                                 // The control is attached to segmentGrid and the handler is
-                                // subscribed only while the option count is within the cap, so a
-                                // reload does not subscribe twice.
-                                if (SegmentControl.Children.Count() <= 2)
+                                // subscribed only while it has no parent, so a reload does not
+                                // subscribe twice.
+                                if (SegmentControl.Parent == null)
                                 {
                                     this.segmentGrid.Children.Add(SegmentControl);
                                     SegmentControl.OnSegmentSelected += SegmentedControl_OnSegmentSelected;
@@ -294,11 +294,18 @@ namespace ApprovalCenter
                     else
                     {
                         // ErrorID 222 sends the user back to the PIN screen by replacing MainPage.
-                        // A null UIConfig reaches this check and throws into the catch.
-                        if (objAprrovalDataListViewModel.UIConfig.ErrorID.ToString() == "222")
+                        // With no configuration (none came, or the service refused) the list
+                        // cannot be built, so the page says so.
+                        if (objAprrovalDataListViewModel.UIConfig?.ErrorID.ToString() == "222")
                         {
                             await CommonAlerts.ShowAlert(objAprrovalDataListViewModel.UIConfig.Message.ToString(), 2000);
                             App.Current.MainPage = new NavigationPage(new PinAuthentication.Views.MainPinPage(false));
+                        }
+                        else
+                        {
+                            await CommonAlerts.HideLodingPopup();
+                            DisplayUnableToProcesMessage();
+                            return;
                         }
                     }
 
@@ -326,12 +333,12 @@ namespace ApprovalCenter
                             {
                                 await BindAndDisplayData();
                             }
-                            else if (objAprrovalDataListViewModel.ApprovalDetailsResponse.ErrorID.ToString() == "222")
+                            else if (objAprrovalDataListViewModel.ApprovalDetailsResponse?.ErrorID.ToString() == "222")
                             {
                                 await CommonAlerts.ShowAlert(objAprrovalDataListViewModel.ApprovalDetailsResponse.Message.ToString(), 2000);
                                 App.Current.MainPage = new NavigationPage(new PinAuthentication.Views.MainPinPage(false));
                             }
-                            else if (DataModel.RequestCount == "0" || objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple == null || objAprrovalDataListViewModel.ApprovalDetailsResponse == null)
+                            else if (DataModel.RequestCount == "0" || objAprrovalDataListViewModel.ApprovalDetailsResponse?.Tuple == null || objAprrovalDataListViewModel.ApprovalDetailsResponse == null)
                             {
                                 EmptyGrid.IsVisible = true;
                             }
@@ -355,8 +362,14 @@ namespace ApprovalCenter
                                             objAprrovalDataListViewModel.SelectedItemCount -= 1;
                                         }
                                         objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple.RemoveAt(index);
-                                        SelectedRequestedId.Clear();
-                                        SelectedRoleId.Clear();
+                                        // The handled request leaves both ID lists at the same
+                                        // index, so the rows still ticked keep their pairs.
+                                        int selected = SelectedRequestedId.IndexOf(DataModel.StoredRequestIDs[i]);
+                                        if (selected >= 0)
+                                        {
+                                            SelectedRequestedId.RemoveAt(selected);
+                                            SelectedRoleId.RemoveAt(selected);
+                                        }
                                         break;
                                     }
 
@@ -414,7 +427,7 @@ namespace ApprovalCenter
                 {
                     await BindAndDisplayData();
                 }
-                else if (objAprrovalDataListViewModel.ApprovalDetailsResponse.ErrorID.ToString() == "222")
+                else if (objAprrovalDataListViewModel.ApprovalDetailsResponse?.ErrorID.ToString() == "222")
                 {
                     await CommonAlerts.ShowAlert(objAprrovalDataListViewModel.ApprovalDetailsResponse.Message.ToString(), 2000);
                     App.Current.MainPage = new NavigationPage(new PinAuthentication.Views.MainPinPage(false));
@@ -1329,7 +1342,7 @@ namespace ApprovalCenter
                 objAprrovalDataListViewModel.SelectedItemCount = 0;
                 // The old rows are unselected before the response is replaced. The count was
                 // zeroed just above, so every row is cleared.
-                for (int i = 0; i < objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple.Count(); i++)
+                for (int i = 0; i < objAprrovalDataListViewModel.ApprovalDetailsResponse?.Tuple?.Count(); i++)
                 {
                     if (objAprrovalDataListViewModel.SelectedItemCount == 0)
                     {

@@ -43,6 +43,15 @@ namespace ApprovalCenter.Tests
         {
             using var world = new World();
             world.SignInAsAsha();
+            var timeCard = world.State.Data.Applications.Single(a => a.AppName == "Time Card");
+            var config = timeCard.UIConfiguration;
+            timeCard.UIConfiguration = null;
+            world.Phone.Tap("Time Card");
+            world.Phone.WaitFor("We are unable to process your request at this moment. Please try again later.");
+            timeCard.UIConfiguration = config;
+            world.Phone.Tap("GO BACK");
+            world.HomeWithCounts();
+
             string list = world.OpenList("Time Card");
             Assert.Contains("Direct  Indirect", list);
             Assert.Contains("○  2025  ◉  2026", list);
@@ -66,8 +75,28 @@ namespace ApprovalCenter.Tests
             world.Phone.Refresh();
             world.Phone.WaitUntil(s => s.Contains("01 Dec 25") && !s.Contains("<Approve>") && !s.Contains("---- popup ----"), "the refreshed list untouched");
 
+            // The list reloads after an approval with its two segments, each once.
+            world.Phone.Tap("Ravi Kumar");
+            world.Phone.WaitFor("<Approve>");
+            world.Phone.Tap("Approve");
+            world.Phone.WaitFor("Do you want to approve all the selected requests?");
+            world.Phone.Tap("Yes");
+            world.Phone.WaitFor("Your request has been approved");
+            list = world.Phone.WaitUntil(s => !s.Contains("Ravi Kumar") && s.Contains("Direct  Indirect") && !s.Contains("---- popup ----"), "the list without the approved week");
+            Assert.DoesNotContain("Indirect  Direct", list);
+
             world.Phone.Back();
             world.HomeWithCounts();
+
+            // With the server down the kept configuration shows none pending, and a pull asks the
+            // server again.
+            string address = world.Address;
+            world.StopServer();
+            world.Phone.Tap("Time Card");
+            world.Settled("No approval pending !");
+            world.StartServer(address);
+            world.Phone.Refresh();
+            world.Phone.WaitFor("Your session has expired. Please login again.");
         }
 
         [Fact]
@@ -75,20 +104,31 @@ namespace ApprovalCenter.Tests
         {
             using var world = new World();
             world.State.Data.Requests.Single(r => r.RequestID == "LV-4001").Approver = World.Asha;
+            world.State.Data.Requests.Single(r => r.RequestID == "LV-4002").Approver = World.Asha;
             world.SignInAsAsha();
             world.OpenList("LMS");
             world.Phone.Tap("Meera Nair");
             world.Phone.WaitFor("<Approve>");
             world.Phone.Tap("Ravi Kumar");
             world.Phone.WaitUntil(s => s.Split("(image checkbox.png)").Length == 3, "two ticks");
+            world.Phone.Tap("Priya Menon");
+            world.Phone.WaitUntil(s => s.Split("(image checkbox.png)").Length == 4, "three ticks");
+
+            // Ravi's request is approved on its details page; the other two stay ticked.
+            world.OpenFirstDetails();
+            world.Phone.Tap("Approve");
+            world.Phone.WaitFor("Do you want to approve this request?");
+            world.Phone.Tap("Yes");
+            world.Phone.WaitFor("Your request has been approved");
+            world.Phone.WaitUntil(s => s.Split("(image checkbox.png)").Length == 3 && !s.Contains("Ravi Kumar") && !s.Contains("---- popup ----"), "the two other ticks");
             world.Phone.Tap("Approve");
             world.Phone.WaitFor("Do you want to approve the selected requests?");
             world.Phone.Tap("Yes");
             world.Phone.WaitFor("Your request has been approved");
 
-            world.Phone.WaitUntil(s => s.Contains("Priya Menon") && !s.Contains("Ravi Kumar") && !s.Contains("Meera Nair") && !s.Contains("---- popup ----"), "only the unapproved row");
-            Assert.Equal(new[] { "LV-3001", "LV-3002" }, world.State.Decisions.Where(d => d.Approved).Select(d => d.RequestID).OrderBy(id => id));
-            Assert.Equal(2, world.State.Decisions.Count);
+            world.Phone.WaitUntil(s => s.Contains("John Dsouza") && !s.Contains("Priya Menon") && !s.Contains("Meera Nair") && !s.Contains("---- popup ----"), "only the unapproved row");
+            Assert.Equal(new[] { "LV-3001", "LV-3002", "LV-4001" }, world.State.Decisions.Where(d => d.Approved).Select(d => d.RequestID).OrderBy(id => id));
+            Assert.Equal(3, world.State.Decisions.Count);
             world.Phone.Back();
             world.Phone.WaitFor(World.Tile("LMS", 1));
         }

@@ -47,7 +47,7 @@ namespace ApprovalCenter.ViewModel
                 if (_approvalList != value)
                 {
                     _approvalList = value;
-                    OnPropertyChanged("approvalList");
+                    OnPropertyChanged("ApprovalList");
                 }
             }
         }
@@ -148,7 +148,7 @@ namespace ApprovalCenter.ViewModel
                 if (_approvalListConfigurationRequest != value)
                 {
                     _approvalListConfigurationRequest = value;
-                    OnPropertyChanged("approvalListConfigurationRequest");
+                    OnPropertyChanged("ApprovalListConfigurationRequest");
                 }
             }
         }

@@ -112,6 +112,7 @@ namespace ApprovalCenter.ViewModel
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                await CommonAlerts.HideLodingPopup();
                 await CommonAlerts.ShowAlert("Something went wrong.Please contact administrator.", 2000);
             }
         }
@@ -152,9 +153,8 @@ namespace ApprovalCenter.ViewModel
                             else
                             {
                                 await CommonAlerts.ShowAlert("Internal Server Error. Please Contact Administrator", 2000);
+                                return;
                             }
-                            // When Tuple is null, a null list is assigned and the next foreach
-                            // throws; the outer catch then shows the generic error.
                             ApprovalList = applicationDetails.Tuple;
 
                             // Every row first shows the loading animation, and it keeps it until

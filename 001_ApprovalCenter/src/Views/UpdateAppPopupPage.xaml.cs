@@ -83,7 +83,7 @@ namespace ApprovalCenter.Views
             {
 
                 // The loading popup is pushed on top of this one, so the PopPopupAsync below
-                // removes only the loading popup.
+                // (or the hide in the catch) removes only the loading popup.
                 await Navigation.PushPopupAsync(new AuthLoadingPopup(null, "Downloading update..."));
                 // Call downloader to download update
                 switch (Device.RuntimePlatform)
@@ -101,6 +101,7 @@ namespace ApprovalCenter.Views
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                await Miscellaneous.CommonAlerts.HideLodingPopup();
             }
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for Mono.Android's Android.App (no Android SDK here): activities, the application
-// context, the device's folder and manifest, and alert dialogs. Android's part of running an
-// activity is done by a host program through the hooks below (Activity.StartActivityHook,
-// Activity.Finished, AlertDialog.Changed, Android.OS.Process.Killed).
+// context, the device's folder and manifest, and alert dialogs, which need an activity to show.
+// Android's part of running an activity is done by a host program through the hooks below
+// (Activity.StartActivityHook, Activity.Finished, AlertDialog.Changed, Android.OS.Process.Killed).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -283,6 +283,11 @@ namespace Android.App
             if (IsShowing)
             {
                 return;
+            }
+            // As on Android, a dialog's window needs an activity's token; other contexts have none.
+            if (!(Context is Activity))
+            {
+                throw new Android.Views.WindowManagerBadTokenException("Unable to add window -- token null is not valid; is your activity running?");
             }
             IsShowing = true;
             lock (s_showing)

@@ -99,6 +99,14 @@ namespace Android.Views
         DrawsSystemBarBackgrounds = unchecked((int)0x80000000)
     }
 
+    /// <summary>What Android throws when a window is added without an activity's token.</summary>
+    public class WindowManagerBadTokenException : Exception
+    {
+        public WindowManagerBadTokenException(string message) : base(message)
+        {
+        }
+    }
+
     public class Window
     {
         public WindowManagerFlags Flags { get; private set; }

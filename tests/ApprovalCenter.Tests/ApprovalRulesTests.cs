@@ -158,7 +158,7 @@ namespace ApprovalCenter.Tests
         }
 
         [Fact]
-        public void LocalDatabaseAnswersAQueryAtOnceOnAFreshInstall()
+        public async System.Threading.Tasks.Task LocalDatabaseAnswersAQueryAtOnceOnAFreshInstall()
         {
             string data = Path.Combine(Path.GetTempPath(), "approvalcenter-db-" + Guid.NewGuid().ToString("N"));
             string before = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
@@ -166,7 +166,7 @@ namespace ApprovalCenter.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
             try
             {
-                Assert.Empty(new ApprovalCenterLocalDatabase().GetTableData().Result);
+                Assert.Empty(await new ApprovalCenterLocalDatabase().GetTableData());
             }
             finally
             {
@@ -176,24 +176,24 @@ namespace ApprovalCenter.Tests
         }
 
         [Fact]
-        public void RestApiClientServesRepeatedCallsAndMarksAnErrorStatusAsAFailure()
+        public async System.Threading.Tasks.Task RestApiClientServesRepeatedCallsAndMarksAnErrorStatusAsAFailure()
         {
             using var world = new World();
             App.AppEnvironment = AppEnvironment.Production;
             var client = new RestApiClient { ApiUrlBase = world.Address };
-            var reply = client.GetServiceResponse<BaseResponse>(new RequestInfo { Endpoint = "/Files/none.png", HttpMethod = HttpMethod.GET }, new UserProfile { EmailId = World.Asha, VerificationCode = "1" }).Result;
+            var reply = await client.GetServiceResponse<BaseResponse>(new RequestInfo { Endpoint = "/Files/none.png", HttpMethod = HttpMethod.GET }, new UserProfile { EmailId = World.Asha, VerificationCode = "1" });
             Assert.Equal((HttpStatusCode.NotFound, 0), (reply.HttpStatusCode, reply.StatusCode));
 
             // One instance, as WebServiceMethods uses it, serves a second call with one key.
             client = new RestApiClient { ApiUrlBase = world.Address, Timeout = TimeSpan.FromSeconds(30) };
             var session = new RequestInfo { Endpoint = "/ApprovalCenter/GenerateSession", HttpMethod = HttpMethod.POST, RequestBody = "\"none\"" };
-            Assert.Equal(222, client.GetServiceResponse<SessionDetailsResponse>(session).Result.ErrorID);
-            Assert.Equal(222, client.GetServiceResponse<SessionDetailsResponse>(session).Result?.ErrorID);
+            Assert.Equal(222, (await client.GetServiceResponse<SessionDetailsResponse>(session)).ErrorID);
+            Assert.Equal(222, (await client.GetServiceResponse<SessionDetailsResponse>(session))?.ErrorID);
             Assert.Single(client.RequestResponse.RequestMessage.Headers.GetValues("Ocp-Apim-Subscription-Key"));
             // With the server gone, a call fails instead of reading the last reply again.
             string address = world.Address;
             world.StopServer();
-            Assert.Null(client.GetServiceResponse<SessionDetailsResponse>(session).Result);
+            Assert.Null(await client.GetServiceResponse<SessionDetailsResponse>(session));
             world.StartServer(address);
         }
     }

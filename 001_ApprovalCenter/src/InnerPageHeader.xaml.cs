@@ -72,7 +72,7 @@ namespace ApprovalCenter
         }
 
         public event EventHandler SelectAllClick;
-        private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        private void SelectButton_Tapped(object sender, EventArgs e)
         {
             // With no subscriber the tap does nothing, and the label is left unchanged.
             if (this.SelectAllClick != null)

@@ -39,12 +39,12 @@ namespace ApprovalCenter.Views {
             return true;
         }
         
-        private void TapGestureRecognizer_Tapped(object sender, System.EventArgs e)
+        private void CentreMsgClose_Clicked(object sender, System.EventArgs e)
         {
             Rg.Plugins.Popup.Extensions.NavigationExtension.PopPopupAsync(this.Navigation);
         }
         
-        private void TapGestureRecognizer_Tapped_1(object sender, System.EventArgs e)
+        private void Background_Tapped(object sender, System.EventArgs e)
         {
         }
     }

@@ -27,7 +27,7 @@ namespace ApprovalCenter.Converter
 
 				// Accepts gzip-compressed responses.
 				using (var handler = new ModernHttpClient.NativeMessageHandler()) {
-					((HttpClientHandler)handler).AutomaticDecompression = System.Net.DecompressionMethods.GZip;
+					handler.AutomaticDecompression = System.Net.DecompressionMethods.GZip;
 					using (var httpClient = new System.Net.Http.HttpClient(handler))
 					{
 						var url = new Uri(uri);

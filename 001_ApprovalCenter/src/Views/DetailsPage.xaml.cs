@@ -385,7 +385,7 @@ namespace ApprovalCenter.Views
                                     Padding = new Thickness(10),
                                     HeightRequest = 70,
                                     BorderColor = Color.LightGray,
-                                    BackgroundColor = AppInfo.RequestedTheme == AppTheme.Light ? (Color)Color.FromHex("#ECECEC") : Color.FromHex("#4d4d4d"),
+                                    BackgroundColor = AppInfo.RequestedTheme == AppTheme.Light ? Color.FromHex("#ECECEC") : Color.FromHex("#4d4d4d"),
                                     Content = new ScrollView { Content = descValue }
                                 };
                                 descLabel.Children.Add(BView);
@@ -415,16 +415,16 @@ namespace ApprovalCenter.Views
                                 Editor e = new Editor
                                 {
                                     Style = (Style)Application.Current.Resources["LblReg14"],
-                                    BackgroundColor = AppInfo.RequestedTheme == AppTheme.Light ? (Color)Color.FromHex("#ECECEC") : Color.FromHex("#4d4d4d"),
+                                    BackgroundColor = AppInfo.RequestedTheme == AppTheme.Light ? Color.FromHex("#ECECEC") : Color.FromHex("#4d4d4d"),
                                     HeightRequest = 130,
                                     MaxLength = 200,
-                                    PlaceholderColor= AppInfo.RequestedTheme == AppTheme.Light ? (Color)Color.Black : Color.White,
+                                    PlaceholderColor= AppInfo.RequestedTheme == AppTheme.Light ? Color.Black : Color.White,
                                 };
                                 Frame frame = new Frame
                                 {
                                     BorderColor = Color.Gray,
                                     Padding = new Thickness(0),
-                                    BackgroundColor = AppInfo.RequestedTheme == AppTheme.Light ? Color.Transparent : (Color)Color.LightGray,
+                                    BackgroundColor = AppInfo.RequestedTheme == AppTheme.Light ? Color.Transparent : Color.LightGray,
                                     Content = new StackLayout
                                     {
                                         Children =

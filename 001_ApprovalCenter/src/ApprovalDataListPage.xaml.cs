@@ -52,7 +52,7 @@ namespace ApprovalCenter
         /// This instance is replaced in the constructor by the one set as BindingContext, so
         /// bindings and code use the same view model.
         /// </summary>
-        ApprovalDataListPageViewModel objAprrovalDataListViewModel = new ApprovalDataListPageViewModel();
+        ApprovalDataListPageViewModel objApprovalDataListViewModel = new ApprovalDataListPageViewModel();
 
         protected override void OnAppearing()
         {
@@ -64,7 +64,7 @@ namespace ApprovalCenter
                 // cached data.
                 if (DataModel.IsApprovalActionDone)
                 {
-                    if (objAprrovalDataListViewModel.ApprovalList.Count == 1)
+                    if (objApprovalDataListViewModel.ApprovalList.Count == 1)
                     {
                         DataModel.IsApprovalActionDone = false;
                         Navigation.PopAsync();
@@ -89,7 +89,7 @@ namespace ApprovalCenter
 
                 InitializeComponent();
                 BindingContext = new ApprovalDataListPageViewModel();
-                objAprrovalDataListViewModel = BindingContext as ApprovalDataListPageViewModel;
+                objApprovalDataListViewModel = BindingContext as ApprovalDataListPageViewModel;
                 // The header text also selects behaviour across the page. "Time Card", "LMS" and
                 // "Shift Allowance" each take their own branches.
                 UCNavigation.HeaderTitle = Header = header;
@@ -99,7 +99,7 @@ namespace ApprovalCenter
                 // A fresh ResourceDictionary holds the personTemplate and HeaderTemplate keys that
                 // CreateDataTemplate adds.
                 Resources = new ResourceDictionary();
-                objAprrovalDataListViewModel.IsApproveRejectButtonsVisible = false;
+                objApprovalDataListViewModel.IsApproveRejectButtonsVisible = false;
                 DataModel.Header = Header;
                 // Loading starts from the constructor and is not awaited, so the page can appear
                 // before the data arrives.
@@ -119,7 +119,7 @@ namespace ApprovalCenter
             try
             {
                 Label label = sender as Label;
-                objAprrovalDataListViewModel.SelectedItemCount = 0;
+                objApprovalDataListViewModel.SelectedItemCount = 0;
                 // Any popup still open is hidden before the new one is shown, so only one loading
                 // popup is on screen.
                 await CommonAlerts.HideLodingPopup();
@@ -139,7 +139,7 @@ namespace ApprovalCenter
                     {
                         ApprovalCenter.Model.ServiceModel.Attribute childs = SegmentList.ElementAt(i)[0];
 
-                        if (objAprrovalDataListViewModel.UIConfig.Tuple.IsSegmentRequired)
+                        if (objApprovalDataListViewModel.UIConfig.Tuple.IsSegmentRequired)
                         {
                             // With segments on, only rows in the selected segment are changed.
                             if (childs.Segment.ToLower() == SegmentControl.Children[SegmentControl.SelectedSegment].Text.ToLower())
@@ -158,7 +158,7 @@ namespace ApprovalCenter
                             // The count goes up once per loop pass. The ID lists are replaced with
                             // every row's first RequestID and RoleID in SegmentList order, which
                             // keeps them paired.
-                            objAprrovalDataListViewModel.SelectedItemCount += 1;
+                            objApprovalDataListViewModel.SelectedItemCount += 1;
                             var requestIds = SegmentList.Select(f => f.First().RequestID).ToList();
                             SelectedRequestedId = requestIds;
                             SelectedRoleId = SegmentList.Select(f => f.First().RoleID).ToList();
@@ -169,14 +169,14 @@ namespace ApprovalCenter
                 // ShowHideApproveRejectButton.
                 if (label.Text.ToLower() == "select all")
                 {
-                    objAprrovalDataListViewModel.SelectedItemCount = 0;
+                    objApprovalDataListViewModel.SelectedItemCount = 0;
                     SelectedRequestedId.Clear();
                     SelectedRoleId.Clear();
-                    objAprrovalDataListViewModel.IsSelectAll = false;
+                    objApprovalDataListViewModel.IsSelectAll = false;
                 }
                 else
                 {
-                    objAprrovalDataListViewModel.IsSelectAll = true;
+                    objApprovalDataListViewModel.IsSelectAll = true;
                 }
                 ShowHideApproveRejectButton();
                 await CommonAlerts.HideLodingPopup();
@@ -213,7 +213,7 @@ namespace ApprovalCenter
             {
                 if (CrossConnectivity.Current.IsConnected)
                 {
-                    objAprrovalDataListViewModel.ApprovalListConfigurationRequest = new ApprovalListConfigurationRequest()
+                    objApprovalDataListViewModel.ApprovalListConfigurationRequest = new ApprovalListConfigurationRequest()
                     {
                         AppID = DataModel.SelectedAppID,
                         SessionID = DataModel.SessionId,
@@ -225,22 +225,22 @@ namespace ApprovalCenter
                     ///// Get UI Configurations /////
                     if (!DataModel.IsApprovalActionDone)
                     {
-                        objAprrovalDataListViewModel.UIConfig = await WebServiceMethods.GetApprovalDetailListUIConfigurations(objAprrovalDataListViewModel.ApprovalListConfigurationRequest);
+                        objApprovalDataListViewModel.UIConfig = await WebServiceMethods.GetApprovalDetailListUIConfigurations(objApprovalDataListViewModel.ApprovalListConfigurationRequest);
                     }
                     else
                     {
                         // After an action the cached UI configuration is reused instead of
                         // fetching it again.
-                        objAprrovalDataListViewModel.UIConfig = DataModel.UIConfigDataModel;
+                        objApprovalDataListViewModel.UIConfig = DataModel.UIConfigDataModel;
                     }
 
                     // ErrorID 1 is the success code for this service. Only then is the
                     // configuration cached and the segment control built.
-                    if (objAprrovalDataListViewModel.UIConfig != null && objAprrovalDataListViewModel.UIConfig.ErrorID == 1)
+                    if (objApprovalDataListViewModel.UIConfig != null && objApprovalDataListViewModel.UIConfig.ErrorID == 1)
                     {
-                        DataModel.UIConfigDataModel = objAprrovalDataListViewModel.UIConfig;
+                        DataModel.UIConfigDataModel = objApprovalDataListViewModel.UIConfig;
 
-                        if (objAprrovalDataListViewModel.UIConfig.Tuple.IsSegmentRequired)
+                        if (objApprovalDataListViewModel.UIConfig.Tuple.IsSegmentRequired)
                         {
                             SegmentControl.BackgroundColor = AppInfo.RequestedTheme == AppTheme.Light ? Color.White : Color.FromHex("#262525");
                             SegmentControl.BorderColor = Color.FromHex("#0070ad");
@@ -287,7 +287,7 @@ namespace ApprovalCenter
 
                             }
                             SegmentControl.IsVisible = true;
-                            objAprrovalDataListViewModel.IsRejectRequired = objAprrovalDataListViewModel.UIConfig.Tuple.IsRejectButtonRequired;
+                            objApprovalDataListViewModel.IsRejectRequired = objApprovalDataListViewModel.UIConfig.Tuple.IsRejectButtonRequired;
 
                         }
                     }
@@ -296,9 +296,9 @@ namespace ApprovalCenter
                         // ErrorID 222 sends the user back to the PIN screen by replacing MainPage.
                         // With no configuration (none came, or the service refused) the list
                         // cannot be built, so the page says so.
-                        if (objAprrovalDataListViewModel.UIConfig?.ErrorID.ToString() == "222")
+                        if (objApprovalDataListViewModel.UIConfig?.ErrorID.ToString() == "222")
                         {
-                            await CommonAlerts.ShowAlert(objAprrovalDataListViewModel.UIConfig.Message.ToString(), 2000);
+                            await CommonAlerts.ShowAlert(objApprovalDataListViewModel.UIConfig.Message.ToString(), 2000);
                             App.Current.MainPage = new NavigationPage(new PinAuthentication.Views.MainPinPage(false));
                         }
                         else
@@ -314,7 +314,7 @@ namespace ApprovalCenter
                     {
                         // For Time Card the selected segment's text is sent as Directflag, so the
                         // server returns only that segment's requests.
-                        objAprrovalDataListViewModel.ApprovalListConfigurationRequest.Directflag = SegmentControl.Children[SegmentControl.SelectedSegment].Text;
+                        objApprovalDataListViewModel.ApprovalListConfigurationRequest.Directflag = SegmentControl.Children[SegmentControl.SelectedSegment].Text;
                     }
                     // A cached GroupListModel skips this fetch unless an action has just been
                     // done.
@@ -326,19 +326,19 @@ namespace ApprovalCenter
                             // before the popup is hidden.
                             await Task.Run(async () =>
                             {
-                                objAprrovalDataListViewModel.ApprovalDetailsResponse = await WebServiceMethods.GetApprovalDetailList(objAprrovalDataListViewModel.ApprovalListConfigurationRequest);
+                                objApprovalDataListViewModel.ApprovalDetailsResponse = await WebServiceMethods.GetApprovalDetailList(objApprovalDataListViewModel.ApprovalListConfigurationRequest);
                             });
                             await CommonAlerts.HideLodingPopup();
-                            if (objAprrovalDataListViewModel.ApprovalDetailsResponse != null && objAprrovalDataListViewModel.ApprovalDetailsResponse.ErrorID == 1)
+                            if (objApprovalDataListViewModel.ApprovalDetailsResponse != null && objApprovalDataListViewModel.ApprovalDetailsResponse.ErrorID == 1)
                             {
                                 await BindAndDisplayData();
                             }
-                            else if (objAprrovalDataListViewModel.ApprovalDetailsResponse?.ErrorID.ToString() == "222")
+                            else if (objApprovalDataListViewModel.ApprovalDetailsResponse?.ErrorID.ToString() == "222")
                             {
-                                await CommonAlerts.ShowAlert(objAprrovalDataListViewModel.ApprovalDetailsResponse.Message.ToString(), 2000);
+                                await CommonAlerts.ShowAlert(objApprovalDataListViewModel.ApprovalDetailsResponse.Message.ToString(), 2000);
                                 App.Current.MainPage = new NavigationPage(new PinAuthentication.Views.MainPinPage(false));
                             }
-                            else if (DataModel.RequestCount == "0" || objAprrovalDataListViewModel.ApprovalDetailsResponse?.Tuple == null || objAprrovalDataListViewModel.ApprovalDetailsResponse == null)
+                            else if (DataModel.RequestCount == "0" || objApprovalDataListViewModel.ApprovalDetailsResponse?.Tuple == null || objApprovalDataListViewModel.ApprovalDetailsResponse == null)
                             {
                                 EmptyGrid.IsVisible = true;
                             }
@@ -351,17 +351,17 @@ namespace ApprovalCenter
                             // attribute's RequestID is in StoredRequestIDs is dropped, and
                             // SelectedItemCount goes down by one for each dropped row that was
                             // selected. The walk goes backward so a removal skips no row.
-                            for (int index = objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple.Count() - 1; index >= 0; index--)
+                            for (int index = objApprovalDataListViewModel.ApprovalDetailsResponse.Tuple.Count() - 1; index >= 0; index--)
                             {
                                 for (int i = 0; i < DataModel.StoredRequestIDs.Count(); i++)
                                 {
-                                    if (DataModel.StoredRequestIDs[i] == objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple[index].Attributes[0].RequestID)
+                                    if (DataModel.StoredRequestIDs[i] == objApprovalDataListViewModel.ApprovalDetailsResponse.Tuple[index].Attributes[0].RequestID)
                                     {
-                                        if (objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple[index].Attributes[0].IsSelected)
+                                        if (objApprovalDataListViewModel.ApprovalDetailsResponse.Tuple[index].Attributes[0].IsSelected)
                                         {
-                                            objAprrovalDataListViewModel.SelectedItemCount -= 1;
+                                            objApprovalDataListViewModel.SelectedItemCount -= 1;
                                         }
-                                        objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple.RemoveAt(index);
+                                        objApprovalDataListViewModel.ApprovalDetailsResponse.Tuple.RemoveAt(index);
                                         // The handled request leaves both ID lists at the same
                                         // index, so the rows still ticked keep their pairs.
                                         int selected = SelectedRequestedId.IndexOf(DataModel.StoredRequestIDs[i]);
@@ -378,7 +378,7 @@ namespace ApprovalCenter
 
                             // The count left after removal decides whether the action bar stays.
                             // Zero hides it with no further checks.
-                            if (objAprrovalDataListViewModel.SelectedItemCount == 0)
+                            if (objApprovalDataListViewModel.SelectedItemCount == 0)
                             {
                                 StackApproveReject.IsVisible = false;
                             }
@@ -420,16 +420,16 @@ namespace ApprovalCenter
             try
             {
                 await CommonAlerts.ShowLoadingPopup("Fetching details...Please Wait");
-                objAprrovalDataListViewModel.ApprovalListConfigurationRequest.Directflag = SegmentControl.Children[SegmentControl.SelectedSegment].Text;
+                objApprovalDataListViewModel.ApprovalListConfigurationRequest.Directflag = SegmentControl.Children[SegmentControl.SelectedSegment].Text;
 
-                objAprrovalDataListViewModel.ApprovalDetailsResponse = await WebServiceMethods.GetApprovalDetailList(objAprrovalDataListViewModel.ApprovalListConfigurationRequest);
-                if (objAprrovalDataListViewModel.ApprovalDetailsResponse != null && objAprrovalDataListViewModel.ApprovalDetailsResponse.ErrorID == 1)
+                objApprovalDataListViewModel.ApprovalDetailsResponse = await WebServiceMethods.GetApprovalDetailList(objApprovalDataListViewModel.ApprovalListConfigurationRequest);
+                if (objApprovalDataListViewModel.ApprovalDetailsResponse != null && objApprovalDataListViewModel.ApprovalDetailsResponse.ErrorID == 1)
                 {
                     await BindAndDisplayData();
                 }
-                else if (objAprrovalDataListViewModel.ApprovalDetailsResponse?.ErrorID.ToString() == "222")
+                else if (objApprovalDataListViewModel.ApprovalDetailsResponse?.ErrorID.ToString() == "222")
                 {
-                    await CommonAlerts.ShowAlert(objAprrovalDataListViewModel.ApprovalDetailsResponse.Message.ToString(), 2000);
+                    await CommonAlerts.ShowAlert(objApprovalDataListViewModel.ApprovalDetailsResponse.Message.ToString(), 2000);
                     App.Current.MainPage = new NavigationPage(new PinAuthentication.Views.MainPinPage(false));
                 }
                 else
@@ -452,30 +452,30 @@ namespace ApprovalCenter
                 // A cached GroupListModel is shown as it is, and the server response is ignored.
                 if (DataModel.GroupListModel == null)
                 {
-                    if (objAprrovalDataListViewModel.ApprovalDetailsResponse.ErrorID == 1)
+                    if (objApprovalDataListViewModel.ApprovalDetailsResponse.ErrorID == 1)
                     {
 
-                        objAprrovalDataListViewModel.ApprovalList = objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple;
-                        if (objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple != null)
+                        objApprovalDataListViewModel.ApprovalList = objApprovalDataListViewModel.ApprovalDetailsResponse.Tuple;
+                        if (objApprovalDataListViewModel.ApprovalDetailsResponse.Tuple != null)
                         {
-                            if (objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple.Count > 0)
+                            if (objApprovalDataListViewModel.ApprovalDetailsResponse.Tuple.Count > 0)
                             {
                                 // The item template must exist before ItemsSource is set, so it is
                                 // built from the first item before grouping.
-                                CreateDataTemplate(objAprrovalDataListViewModel.ApprovalList.First());
+                                CreateDataTemplate(objApprovalDataListViewModel.ApprovalList.First());
                                 GroupList = new ObservableCollection<Grouping<ResponseData, Attribute>>();
 
-                                for (int i = 0; i < objAprrovalDataListViewModel.ApprovalList.Count; i++)
+                                for (int i = 0; i < objApprovalDataListViewModel.ApprovalList.Count; i++)
                                 {
                                     // Each response item becomes one group whose children are its
                                     // Attributes. Selection and segment always read the first
                                     // child.
-                                    var info = new Grouping<ResponseData, Attribute>(objAprrovalDataListViewModel.ApprovalList[i], objAprrovalDataListViewModel.ApprovalList[i].Attributes);
+                                    var info = new Grouping<ResponseData, Attribute>(objApprovalDataListViewModel.ApprovalList[i], objApprovalDataListViewModel.ApprovalList[i].Attributes);
 
                                     GroupList.Add(info);
                                 }
 
-                                if (objAprrovalDataListViewModel.UIConfig.Tuple.IsSegmentRequired)
+                                if (objApprovalDataListViewModel.UIConfig.Tuple.IsSegmentRequired)
                                 {
 
                                     // The segment match ignores case and compares each group's
@@ -665,16 +665,16 @@ namespace ApprovalCenter
                             {
                                 if (Header == "Time Card" || Header == "LMS")
                                 {
-                                    objAprrovalDataListViewModel.IsRejectRequired = true;
+                                    objApprovalDataListViewModel.IsRejectRequired = true;
                                 }
-                                objAprrovalDataListViewModel.SelectedItemCount += 1;
+                                objApprovalDataListViewModel.SelectedItemCount += 1;
                                 SelectedRequestedId.Add(child.RequestID);
                                 SelectedRoleId.Add(child.RoleID);
                             }
                             else
                             {
                                 UCNavigation.ResetSelectButton("Select All");
-                                objAprrovalDataListViewModel.SelectedItemCount -= 1;
+                                objApprovalDataListViewModel.SelectedItemCount -= 1;
                                 // Removal is by value, so the first matching ID is removed.
                                 // Duplicate RequestIDs or RoleIDs would leave the two lists out of
                                 // step.
@@ -858,7 +858,7 @@ namespace ApprovalCenter
 
                 // With grouping on, each group header shows the key's EmpEmailID. Otherwise the
                 // header is a zero-height cell so groups appear as one flat list.
-                if (objAprrovalDataListViewModel.UIConfig.Tuple.IsGroupingRequired)
+                if (objApprovalDataListViewModel.UIConfig.Tuple.IsGroupingRequired)
                 {
                     temp = new DataTemplate(() =>
                     {
@@ -936,7 +936,7 @@ namespace ApprovalCenter
         {
             try
             {
-                if (objAprrovalDataListViewModel.SelectedItemCount > 0)
+                if (objApprovalDataListViewModel.SelectedItemCount > 0)
                 {
                     // Setting SelectedSegment below can raise this handler again. The flag lets
                     // that second call skip the alert and only clear itself, so the user sees the
@@ -1020,48 +1020,48 @@ namespace ApprovalCenter
                 // When every visible row is selected, the header button changes to "Unselect All".
                 // For Time Card and LMS, Reject is offered only when that single selection is the
                 // whole list.
-                if (SegmentList.Count() == objAprrovalDataListViewModel.SelectedItemCount && (SegmentList.Count() > 0))
+                if (SegmentList.Count() == objApprovalDataListViewModel.SelectedItemCount && (SegmentList.Count() > 0))
                 {
                     UCNavigation.ResetSelectButton("Unselect All");
                     if (UCNavigation.HeaderTitle == "Time Card" || UCNavigation.HeaderTitle == "LMS")
                     {
-                        if (objAprrovalDataListViewModel.SelectedItemCount == 1)
+                        if (objApprovalDataListViewModel.SelectedItemCount == 1)
                         {
-                            objAprrovalDataListViewModel.IsRejectRequired = false;
+                            objApprovalDataListViewModel.IsRejectRequired = false;
                             // Setting the flag to false and then straight to true makes it pass
                             // through false before it ends true, even when it was already true.
-                            objAprrovalDataListViewModel.IsRejectRequired = true;
-                            objAprrovalDataListViewModel.IsApproveRejectButtonsVisible = true;
+                            objApprovalDataListViewModel.IsRejectRequired = true;
+                            objApprovalDataListViewModel.IsApproveRejectButtonsVisible = true;
                         }
                         else
                         {
-                            objAprrovalDataListViewModel.IsRejectRequired = false;
+                            objApprovalDataListViewModel.IsRejectRequired = false;
                         }
                     }
 
                     StackApproveReject.IsVisible = true;
                 }
-                else if (objAprrovalDataListViewModel.SelectedItemCount == 1)
+                else if (objApprovalDataListViewModel.SelectedItemCount == 1)
                 {
                     if (UCNavigation.HeaderTitle == "Time Card" || UCNavigation.HeaderTitle == "LMS")
                     {
-                        objAprrovalDataListViewModel.IsRejectRequired = false;
+                        objApprovalDataListViewModel.IsRejectRequired = false;
                         // The same false-then-true pair as above, so the Reject button's flag
                         // passes through false before it ends true for a single selection.
-                        objAprrovalDataListViewModel.IsRejectRequired = true;
+                        objApprovalDataListViewModel.IsRejectRequired = true;
                     }
                     StackApproveReject.IsVisible = true;
-                    objAprrovalDataListViewModel.IsApproveRejectButtonsVisible = true;
+                    objApprovalDataListViewModel.IsApproveRejectButtonsVisible = true;
                 }
-                else if (objAprrovalDataListViewModel.SelectedItemCount > 1)
+                else if (objApprovalDataListViewModel.SelectedItemCount > 1)
                 {
                     // For Time Card and LMS, Reject is hidden whenever more than one item is
                     // selected.
                     if (UCNavigation.HeaderTitle == "Time Card" || UCNavigation.HeaderTitle == "LMS")
                     {
-                        objAprrovalDataListViewModel.IsRejectRequired = false;
+                        objApprovalDataListViewModel.IsRejectRequired = false;
                     }
-                    objAprrovalDataListViewModel.IsApproveRejectButtonsVisible = true;
+                    objApprovalDataListViewModel.IsApproveRejectButtonsVisible = true;
                     StackApproveReject.IsVisible = true;
                 }
                 else
@@ -1069,7 +1069,7 @@ namespace ApprovalCenter
                     // With nothing selected, the bar is hidden and the header button goes back to
                     // "Select All".
                     UCNavigation.ResetSelectButton("Select All");
-                    objAprrovalDataListViewModel.IsApproveRejectButtonsVisible = false;
+                    objApprovalDataListViewModel.IsApproveRejectButtonsVisible = false;
                     StackApproveReject.IsVisible = false;
                 }
             }
@@ -1112,7 +1112,7 @@ namespace ApprovalCenter
                         }
                         else
                         {
-                            if (objAprrovalDataListViewModel.SelectedItemCount > 1)
+                            if (objApprovalDataListViewModel.SelectedItemCount > 1)
                             {
                                 actionType = "Do you want to reject all the selected requests?";
                             }
@@ -1185,11 +1185,11 @@ namespace ApprovalCenter
                         {
                             submitApprovalRequest.SubmitAppDetailBaseInfoShifts = submitAppDetailBaseInfoShifts;
                         }
-                        if (objAprrovalDataListViewModel.SelectedItemCount == SegmentList.Count())
+                        if (objApprovalDataListViewModel.SelectedItemCount == SegmentList.Count())
                         {
                             actionType = "Do you want to approve all the selected requests?";
                         }
-                        else if (objAprrovalDataListViewModel.SelectedItemCount > 1)
+                        else if (objApprovalDataListViewModel.SelectedItemCount > 1)
                         {
                             actionType = "Do you want to approve the selected requests?";
                         }
@@ -1254,7 +1254,7 @@ namespace ApprovalCenter
                     StackApproveReject.IsVisible = false;
                     // After an action the page closes when only one item was listed, or when
                     // select-all covered every row. Otherwise the list is reloaded and pruned.
-                    if ((objAprrovalDataListViewModel.ApprovalList.Count == 1) || (objAprrovalDataListViewModel.IsSelectAll && (GroupList.Count == objAprrovalDataListViewModel.SelectedItemCount)))
+                    if ((objApprovalDataListViewModel.ApprovalList.Count == 1) || (objApprovalDataListViewModel.IsSelectAll && (GroupList.Count == objApprovalDataListViewModel.SelectedItemCount)))
                     {
                         await Navigation.PopAsync();
                         DataModel.IsApprovalActionDone = false;
@@ -1299,7 +1299,7 @@ namespace ApprovalCenter
                     StackApproveReject.IsVisible = false;
                     // This uses the same close-or-reload rule as the reject path. A "no" answer
                     // leaves IsApprovalActionDone as it was, so no reload happens.
-                    if ((objAprrovalDataListViewModel.ApprovalList.Count == 1) || (objAprrovalDataListViewModel.IsSelectAll && (GroupList.Count == objAprrovalDataListViewModel.SelectedItemCount)))
+                    if ((objApprovalDataListViewModel.ApprovalList.Count == 1) || (objApprovalDataListViewModel.IsSelectAll && (GroupList.Count == objApprovalDataListViewModel.SelectedItemCount)))
                     {
                         await Navigation.PopAsync();
                         DataModel.IsApprovalActionDone = false;
@@ -1339,38 +1339,38 @@ namespace ApprovalCenter
                 await CommonAlerts.ShowLoadingPopup("Fetching details...Please Wait");
 
                 // To reset already selected items count
-                objAprrovalDataListViewModel.SelectedItemCount = 0;
+                objApprovalDataListViewModel.SelectedItemCount = 0;
                 // The old rows are unselected before the response is replaced. The count was
                 // zeroed just above, so every row is cleared.
-                for (int i = 0; i < objAprrovalDataListViewModel.ApprovalDetailsResponse?.Tuple?.Count(); i++)
+                for (int i = 0; i < objApprovalDataListViewModel.ApprovalDetailsResponse?.Tuple?.Count(); i++)
                 {
-                    if (objAprrovalDataListViewModel.SelectedItemCount == 0)
+                    if (objApprovalDataListViewModel.SelectedItemCount == 0)
                     {
-                        objAprrovalDataListViewModel.ApprovalDetailsResponse.Tuple[i].Attributes[0].IsSelected = false;
+                        objApprovalDataListViewModel.ApprovalDetailsResponse.Tuple[i].Attributes[0].IsSelected = false;
                     }
                 }
 
                 // The refresh uses a new request object, so the Directflag set on the view model's
                 // request is not changed.
-                objAprrovalDataListViewModel.ApprovalDetailsResponse = await WebServiceMethods.GetApprovalDetailList(ApprovalListConfigurationRequest);
+                objApprovalDataListViewModel.ApprovalDetailsResponse = await WebServiceMethods.GetApprovalDetailList(ApprovalListConfigurationRequest);
                
                 await CommonAlerts.HideLodingPopup();
 
-                if (objAprrovalDataListViewModel.ApprovalDetailsResponse != null && objAprrovalDataListViewModel.ApprovalDetailsResponse.ErrorID == 1)
+                if (objApprovalDataListViewModel.ApprovalDetailsResponse != null && objApprovalDataListViewModel.ApprovalDetailsResponse.ErrorID == 1)
                 {
                     await BindAndDisplayData();
                 }
-                else if (objAprrovalDataListViewModel.ApprovalDetailsResponse.ErrorID.ToString() == "222")
+                else if (objApprovalDataListViewModel.ApprovalDetailsResponse.ErrorID.ToString() == "222")
                 {
-                    await CommonAlerts.ShowAlert(objAprrovalDataListViewModel.ApprovalDetailsResponse.Message.ToString(), 2000);
+                    await CommonAlerts.ShowAlert(objApprovalDataListViewModel.ApprovalDetailsResponse.Message.ToString(), 2000);
                     App.Current.MainPage = new NavigationPage(new PinAuthentication.Views.MainPinPage(false));
                 }
 
                 // After a refresh no selection survives. The count, both ID lists, select-all and
                 // the done flag are reset, and the action bar is updated to match.
                 DataModel.IsApprovalActionDone = false;
-                objAprrovalDataListViewModel.IsSelectAll = false;
-                objAprrovalDataListViewModel.SelectedItemCount = 0;
+                objApprovalDataListViewModel.IsSelectAll = false;
+                objApprovalDataListViewModel.SelectedItemCount = 0;
                 SelectedRequestedId.Clear();
                 SelectedRoleId.Clear();
                 ShowHideApproveRejectButton();
@@ -1416,8 +1416,8 @@ namespace ApprovalCenter
                         {
                             EmptyGrid.IsVisible = true;
                             DynamicListView.ItemsSource = new List<ApprovalListDetailsResponse>();
-                            objAprrovalDataListViewModel.SelectedItemCount = 0;
-                            objAprrovalDataListViewModel.IsSelectAll = false;
+                            objApprovalDataListViewModel.SelectedItemCount = 0;
+                            objApprovalDataListViewModel.IsSelectAll = false;
                             UCNavigation.ResetSelectButton("select all");
                         }
                         else
@@ -1445,7 +1445,7 @@ namespace ApprovalCenter
             try
             {
                 string item = (sender as Plugin.InputKit.Shared.Controls.RadioButton).Text;
-                if (objAprrovalDataListViewModel.SelectedItemCount > 0)
+                if (objApprovalDataListViewModel.SelectedItemCount > 0)
                 {
                     await DisplayAlert("Alert", "Some items are selected, Please take action", "Ok");
                     // The two checks are swapped so the radio group returns to the year that holds
@@ -1515,7 +1515,7 @@ namespace ApprovalCenter
             {
                 string item = (sender as Plugin.InputKit.Shared.Controls.RadioButton).Text;
 
-                if (objAprrovalDataListViewModel.SelectedItemCount > 0)
+                if (objApprovalDataListViewModel.SelectedItemCount > 0)
                 {
                     await DisplayAlert("Alert", "Some items are selected, Please take action", "Ok");
                     // With items still selected, the check is moved back to the previous-year

@@ -686,7 +686,7 @@ namespace ApprovalCenter
                         gridWithChildren.Children.Add(imgcheck, 0, 0);
 
                         var attachmentFrame = new Frame();
-                        var n = new StackLayout
+                        var attachmentContent = new StackLayout
                         {
                             Orientation = StackOrientation.Horizontal,
                             Children = {
@@ -699,7 +699,7 @@ namespace ApprovalCenter
 
                         attachmentFrame = new Frame
                         {
-                            Content = n,
+                            Content = attachmentContent,
                             BorderColor = Color.FromHex("#88D5ED"),
                             BackgroundColor = Color.FromHex("#EDFBFF"),
                             Margin = new Thickness(10, 0, 20, 20),
@@ -803,7 +803,7 @@ namespace ApprovalCenter
 
                         Grid.SetColumnSpan(attachmentFrame, 3);
 
-                        Image aroowImgMode = new Image()
+                        Image arrowImage = new Image()
                         {
                             Source = "arrowright.png",
                             HeightRequest = 30,
@@ -814,7 +814,7 @@ namespace ApprovalCenter
                         };
 
                         TapGestureRecognizer arrowTapRecognizer = new TapGestureRecognizer();
-                        aroowImgMode.GestureRecognizers.Add(arrowTapRecognizer);
+                        arrowImage.GestureRecognizers.Add(arrowTapRecognizer);
                         arrowTapRecognizer.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
 
                         arrowTapRecognizer.Tapped += (sender, e) =>
@@ -840,7 +840,7 @@ namespace ApprovalCenter
                             }
                         };
 
-                        gridWithChildren.Children.Add(aroowImgMode, 2, 0);
+                        gridWithChildren.Children.Add(arrowImage, 2, 0);
 
                         con.Content = gridWithChildren;
 
@@ -854,13 +854,13 @@ namespace ApprovalCenter
 
                 }
 
-                var temp = new DataTemplate();
+                var headerTemplate = new DataTemplate();
 
                 // With grouping on, each group header shows the key's EmpEmailID. Otherwise the
                 // header is a zero-height cell so groups appear as one flat list.
                 if (objApprovalDataListViewModel.UIConfig.Tuple.IsGroupingRequired)
                 {
-                    temp = new DataTemplate(() =>
+                    headerTemplate = new DataTemplate(() =>
                     {
 
                         Grid grid = new Grid
@@ -890,7 +890,7 @@ namespace ApprovalCenter
                 }
                 else
                 {
-                    temp = new DataTemplate(() =>
+                    headerTemplate = new DataTemplate(() =>
                     {
                         Grid grid = new Grid { HeightRequest = 0 };
 
@@ -917,7 +917,7 @@ namespace ApprovalCenter
 
                 if (!Resources.ContainsKey("HeaderTemplate"))
                 {
-                    Resources.Add("HeaderTemplate", temp);
+                    Resources.Add("HeaderTemplate", headerTemplate);
                 }
 
                 DynamicListView.ItemTemplate = (DataTemplate)Resources["personTemplate"];

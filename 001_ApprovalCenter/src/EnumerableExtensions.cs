@@ -17,8 +17,8 @@ namespace ApprovalCenter
         public static int IndexOf<T>(this IEnumerable<T> obj, T value, IEqualityComparer<T> comparer)
         {
             comparer = comparer ?? EqualityComparer<T>.Default;
-            var tmp = obj.Select((a, i) => new { a, i }).FirstOrDefault(x => comparer.Equals(x.a, value));
-            return tmp != null ? tmp.i : -1;
+            var match = obj.Select((a, i) => new { a, i }).FirstOrDefault(x => comparer.Equals(x.a, value));
+            return match != null ? match.i : -1;
         }
     }
 }

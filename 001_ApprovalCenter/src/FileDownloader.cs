@@ -25,12 +25,12 @@ namespace ApprovalCenter
             byte[] fileContent=null;
             try
             {
-                Uri s = new Uri( url);
+                Uri uri = new Uri( url);
                 HttpClient httpClient = new HttpClient();
-                var request = await httpClient.GetAsync(s);
+                var response = await httpClient.GetAsync(uri);
                 // Throws on non-2xx status so an error page body is never saved as the file.
-                request.EnsureSuccessStatusCode();
-                fileContent = ReadFully(await request.Content.ReadAsStreamAsync());
+                response.EnsureSuccessStatusCode();
+                fileContent = ReadFully(await response.Content.ReadAsStreamAsync());
                 Providers.FileHelper.WriteAllBytes(filePath, fileContent);
 
             }
@@ -92,15 +92,15 @@ namespace ApprovalCenter
             byte[] fileContent = null;
             try
             {
-                Uri s = new Uri(url);
+                Uri uri = new Uri(url);
                 HttpClient httpClient = new HttpClient();
                 // The header is sent under the name "Token" with RestApiClient.AccessToken as its
                 // value.
                 httpClient.DefaultRequestHeaders.Add("Token", RestApiClient.AccessToken);
                 ByteArrayContent byteContent = new ByteArrayContent(Providers.FileHelper.ReadAllBytes(filePath));
-                var request = await httpClient.PostAsync(s,byteContent);
-                request.EnsureSuccessStatusCode();
-                fileContent = ReadFully(await request.Content.ReadAsStreamAsync());
+                var response = await httpClient.PostAsync(uri,byteContent);
+                response.EnsureSuccessStatusCode();
+                fileContent = ReadFully(await response.Content.ReadAsStreamAsync());
                 Providers.FileHelper.WriteAllBytes(filePath, fileContent);
 
             }

@@ -12,9 +12,9 @@ namespace ApprovalCenter
         public static string SerialiseObject(object obj)
         {
             // Null-valued properties are left out of the output JSON.
-            var ad = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore, MissingMemberHandling = MissingMemberHandling.Ignore };
+            var settings = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore, MissingMemberHandling = MissingMemberHandling.Ignore };
 
-            return JsonConvert.SerializeObject(obj, ad);
+            return JsonConvert.SerializeObject(obj, settings);
         }
 
         /// <summary>
@@ -23,12 +23,12 @@ namespace ApprovalCenter
         /// </summary>
         public static T DeserialiseObject<T>(string value)
         {
-            var ad = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore, MissingMemberHandling = MissingMemberHandling.Ignore };
+            var settings = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore, MissingMemberHandling = MissingMemberHandling.Ignore };
 
             T result = default(T);
             try
             {
-                result = JsonConvert.DeserializeObject<T>(value, ad);
+                result = JsonConvert.DeserializeObject<T>(value, settings);
             }
             catch (Exception)
             {

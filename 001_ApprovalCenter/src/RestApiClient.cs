@@ -283,20 +283,20 @@ namespace ApprovalCenter
                             // content.
                             theRequest.RequestBody = "";
                             var requestContent = new MultipartFormDataContent();
-                            var stream1 = new StreamContent(FileHelper.FileStreamOpen(sourcePath));
+                            var fileContent = new StreamContent(FileHelper.FileStreamOpen(sourcePath));
                             ContentDispositionHeaderValue contentDispositionHeaderValue = new ContentDispositionHeaderValue("form-data")
                             {
                                 Name = "file",
                                 FileName = theRequest.FileName
                             };
-                            stream1.Headers.ContentDisposition = contentDispositionHeaderValue;
+                            fileContent.Headers.ContentDisposition = contentDispositionHeaderValue;
                             // These name and filename parameters are added on top of the Name and
                             // FileName set just above. The filename is wrapped in double quotes by
                             // hand.
-                            stream1.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("name", "contentFile"));
-                            stream1.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("filename", "\"" + theRequest.FileName + "\""));
+                            fileContent.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("name", "contentFile"));
+                            fileContent.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("filename", "\"" + theRequest.FileName + "\""));
                             // The part is added under the form name "files".
-                            requestContent.Add(stream1, "files");
+                            requestContent.Add(fileContent, "files");
                             RequestResponse = await client.PostAsync(fullEndpointUrl, requestContent);
 
                             break;
@@ -345,9 +345,9 @@ namespace ApprovalCenter
                         await RequestResponse.Content.ReadAsStringAsync();
                         await RequestResponse.Content.ReadAsStreamAsync();
 
-                        Stream content1 = await RequestResponse.Content.ReadAsStreamAsync();
+                        Stream responseStream = await RequestResponse.Content.ReadAsStreamAsync();
                         // The stream is deserialized into T. A null result is handled just below.
-                        response = JSONParser.CreateFromJsonStream<T>(content1);
+                        response = JSONParser.CreateFromJsonStream<T>(responseStream);
 
                         if (response == null)
                         {
@@ -514,8 +514,8 @@ namespace ApprovalCenter
                     await RequestResponse.Content.ReadAsStringAsync();
                     await RequestResponse.Content.ReadAsStreamAsync();
 
-                    Stream content1 = await RequestResponse.Content.ReadAsStreamAsync();
-                    response = JSONParser.CreateFromJsonStream<T>(content1);
+                    Stream responseStream = await RequestResponse.Content.ReadAsStreamAsync();
+                    response = JSONParser.CreateFromJsonStream<T>(responseStream);
 
                     if (response == null)
                     {
@@ -899,16 +899,16 @@ namespace ApprovalCenter
                             var sourcePath = theRequest.FileFullPath;
                             theRequest.RequestBody = "";
                             var requestContent = new MultipartFormDataContent();
-                            var stream1 = new StreamContent(FileHelper.FileStreamOpen(sourcePath));
+                            var fileContent = new StreamContent(FileHelper.FileStreamOpen(sourcePath));
                             ContentDispositionHeaderValue contentDispositionHeaderValue = new ContentDispositionHeaderValue("form-data")
                             {
                                 Name = "file",
                                 FileName = theRequest.FileName
                             };
-                            stream1.Headers.ContentDisposition = contentDispositionHeaderValue;
-                            stream1.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("name", "contentFile"));
-                            stream1.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("filename", "\"" + theRequest.FileName + "\""));
-                            requestContent.Add(stream1, "files");
+                            fileContent.Headers.ContentDisposition = contentDispositionHeaderValue;
+                            fileContent.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("name", "contentFile"));
+                            fileContent.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("filename", "\"" + theRequest.FileName + "\""));
+                            requestContent.Add(fileContent, "files");
                             RequestResponse = await client.PostAsync(fullEndpointUrl, requestContent);
 
                             break;
@@ -944,8 +944,8 @@ namespace ApprovalCenter
                         await RequestResponse.Content.ReadAsStringAsync();
                         await RequestResponse.Content.ReadAsStreamAsync();
 
-                        Stream content1 = await RequestResponse.Content.ReadAsStreamAsync();
-                        response = JSONParser.CreateFromJsonStream<T>(content1);
+                        Stream responseStream = await RequestResponse.Content.ReadAsStreamAsync();
+                        response = JSONParser.CreateFromJsonStream<T>(responseStream);
 
                         if (response == null)
                         {
@@ -1073,16 +1073,16 @@ namespace ApprovalCenter
                             var sourcePath = theRequest.FileFullPath;
                             theRequest.RequestBody = "";
                             var requestContent = new MultipartFormDataContent();
-                            var stream1 = new StreamContent(FileHelper.FileStreamOpen(sourcePath));
+                            var fileContent = new StreamContent(FileHelper.FileStreamOpen(sourcePath));
                             ContentDispositionHeaderValue contentDispositionHeaderValue = new ContentDispositionHeaderValue("form-data")
                             {
                                 Name = "file",
                                 FileName = theRequest.FileName
                             };
-                            stream1.Headers.ContentDisposition = contentDispositionHeaderValue;
-                            stream1.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("name", "contentFile"));
-                            stream1.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("filename", "\"" + theRequest.FileName + "\""));
-                            requestContent.Add(stream1, "files");
+                            fileContent.Headers.ContentDisposition = contentDispositionHeaderValue;
+                            fileContent.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("name", "contentFile"));
+                            fileContent.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("filename", "\"" + theRequest.FileName + "\""));
+                            requestContent.Add(fileContent, "files");
                             RequestResponse = await client.PostAsync(fullEndpointUrl, requestContent);
 
                             break;
@@ -1118,8 +1118,8 @@ namespace ApprovalCenter
                         await RequestResponse.Content.ReadAsStringAsync();
                         await RequestResponse.Content.ReadAsStreamAsync();
 
-                        Stream content1 = await RequestResponse.Content.ReadAsStreamAsync();
-                        response = JSONParser.CreateFromJsonStream<T>(content1);
+                        Stream responseStream = await RequestResponse.Content.ReadAsStreamAsync();
+                        response = JSONParser.CreateFromJsonStream<T>(responseStream);
 
                         if (response == null)
                         {
@@ -1357,8 +1357,8 @@ namespace ApprovalCenter
                 if (RequestResponse.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     await RequestResponse.Content.ReadAsStringAsync();
-                    Stream content1 = await RequestResponse.Content.ReadAsStreamAsync();
-                    response = JSONParser.CreateFromJsonStream<T>(content1);
+                    Stream responseStream = await RequestResponse.Content.ReadAsStreamAsync();
+                    response = JSONParser.CreateFromJsonStream<T>(responseStream);
                 }
                 if (response == null)
                 {

@@ -28,7 +28,7 @@ namespace ApprovalCenter.Controls
                 // This reads a static list that DetailsPage fills. It must be populated before
                 // this control is built. If it is null, the outer catch logs the failure and the
                 // table stays empty.
-                ObservableCollection<HoursWorkedItems> t = DetailsPage.HoursWorkedTableList;
+                ObservableCollection<HoursWorkedItems> days = DetailsPage.HoursWorkedTableList;
                
 
 
@@ -48,7 +48,7 @@ namespace ApprovalCenter.Controls
                 }
                 try
                 {
-                    for (int i = 0; i < t.Count; i++)
+                    for (int i = 0; i < days.Count; i++)
                     {
 
                         // This runs once per day, but every pass assigns the same nine columns, so
@@ -108,7 +108,7 @@ namespace ApprovalCenter.Controls
                         // Each task becomes sub-row j inside ProjectCodeTaskGrid and InnerGrid.
                         // That keeps a task and its hours at the same index j, so they line up
                         // side by side.
-                        for (int j = 0; j < t[i].ProjectDetails.Count; j++)
+                        for (int j = 0; j < days[i].ProjectDetails.Count; j++)
                         {
                             //Day
                             StackLayout Date = new StackLayout()
@@ -142,11 +142,11 @@ namespace ApprovalCenter.Controls
                             // example "Mon 05 Feb 24"). Any other shape throws FormatException.
                             // The inner catch handles it, so the remaining days are not built and
                             // TotalHoursValue is never set.
-                            var arr = Convert.ToDateTime(DateTime.ParseExact(t[i].Day, "ddd dd MMM yy", CultureInfo.InvariantCulture));
+                            var parsedDate = Convert.ToDateTime(DateTime.ParseExact(days[i].Day, "ddd dd MMM yy", CultureInfo.InvariantCulture));
                             // The parsed date is re-rendered as "ddd dd-MMM" in the current
                             // culture, so it can be split into a day-name line and a date line.
-                            string formattedDate = String.Format("{0:ddd dd-MMM}", arr);
-                            String firstPart = String.Format("{0:ddd}", arr);
+                            string formattedDate = String.Format("{0:ddd dd-MMM}", parsedDate);
+                            String firstPart = String.Format("{0:ddd}", parsedDate);
                             int dayCount = firstPart.Length + 1;
                             // The day name plus its space, whatever its length in the culture. For
                             // "Mon 05-Feb" (10 characters) this gives Substring(4, 6) = "05-Feb".
@@ -193,7 +193,7 @@ namespace ApprovalCenter.Controls
                                 LineBreakMode = LineBreakMode.WordWrap,
 
                             };
-                            PrjCode.Text = t[i].ProjectDetails[j].Project_Task.ToString();
+                            PrjCode.Text = days[i].ProjectDetails[j].Project_Task.ToString();
 
                             ProjectCodeTaskGrid.Children.Add(PrjCode, 0, j);
 
@@ -201,7 +201,7 @@ namespace ApprovalCenter.Controls
                             // A day with a single task gets a fixed 45-unit separator stack in the
                             // same cell as its label. This gives one-task rows a minimum height.
                             // Multi-task rows instead let the separator fill each sub-row.
-                            if (t[i].ProjectDetails.Count == 1)
+                            if (days[i].ProjectDetails.Count == 1)
                             {
                                 //Separator
                                 StackLayout haftVlineSeparator = new StackLayout() { HeightRequest=45,HorizontalOptions = LayoutOptions.FillAndExpand };
@@ -247,13 +247,13 @@ namespace ApprovalCenter.Controls
                                 HorizontalTextAlignment = TextAlignment.Center,
                                 Padding = new Thickness(1, 0, 1, 0),
                             };
-                            Hrs.Text =  t[i].ProjectDetails[j].Hours.ToString();
+                            Hrs.Text =  days[i].ProjectDetails[j].Hours.ToString();
 
 
                             // RedFlag is compared as the string "1". Only that exact value
                             // highlights the hours. The colour is the same config colour as the
                             // legend swatch, so the legend explains the highlight.
-                            if (t[i].ProjectDetails[j].RedFlag == "1")
+                            if (days[i].ProjectDetails[j].RedFlag == "1")
                             {
                                 Hrs.BackgroundColor = Color.FromHex(UIConfigDataModel.Tuple.OldHrsColorCode);
                             }
@@ -261,7 +261,7 @@ namespace ApprovalCenter.Controls
                             // This mirrors the single versus multi-task split used for the project
                             // column. Both columns must use the same rule, or the hour cells fall
                             // out of line with their task rows.
-                            if (t[i].ProjectDetails.Count == 1)
+                            if (days[i].ProjectDetails.Count == 1)
                             {
                                 //Separator
                                 StackLayout hrzLine2 = new StackLayout() { HeightRequest=45, HorizontalOptions = LayoutOptions.FillAndExpand };
@@ -310,7 +310,7 @@ namespace ApprovalCenter.Controls
 
 
 
-                        Label TotalHoursInHours1 = new Label()
+                        Label TotalHoursInHours = new Label()
                         {
                             HorizontalOptions = LayoutOptions.FillAndExpand,
                             VerticalOptions = LayoutOptions.FillAndExpand,
@@ -322,8 +322,8 @@ namespace ApprovalCenter.Controls
                         };
                         // This is the per-day total from the model, not a sum of the task hours
                         // shown beside it. It is formatted with the current culture.
-                        TotalHoursInHours1.Text = t[i].TotalHoursForDay.ToString();
-                        tableGrid.Children.Add(TotalHoursInHours1, 7, i);
+                        TotalHoursInHours.Text = days[i].TotalHoursForDay.ToString();
+                        tableGrid.Children.Add(TotalHoursInHours, 7, i);
 
                         //hrzline
                         StackLayout hrzLine3 = new StackLayout() { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand };

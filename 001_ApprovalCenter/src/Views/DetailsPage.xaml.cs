@@ -305,10 +305,10 @@ namespace ApprovalCenter.Views
                                 // binds to this page.
                                 if (response[i].ShiftDetails.Count > 0)
                                 {
-                                    View button = new InformationTable(ObjdetailsPageViewModel.ShiftTableList.Count) { BindingContext=this };
+                                    View shiftTable = new InformationTable(ObjdetailsPageViewModel.ShiftTableList.Count) { BindingContext=this };
 
-                                    grid.Children.Add(button, 0, i);
-                                    Grid.SetColumnSpan(button, 4);
+                                    grid.Children.Add(shiftTable, 0, i);
+                                    Grid.SetColumnSpan(shiftTable, 4);
                                 }
                             }
 
@@ -321,9 +321,9 @@ namespace ApprovalCenter.Views
                                 {
                                     HoursWorkedTableList.Add(res);
                                 }
-                                DetailTable button = new DetailTable(HoursWorkedTableList.Count) { BindingContext=this };
-                                grid.Children.Add(button, 0, i);
-                                Grid.SetColumnSpan(button, 4);
+                                DetailTable hoursTable = new DetailTable(HoursWorkedTableList.Count) { BindingContext=this };
+                                grid.Children.Add(hoursTable, 0, i);
+                                Grid.SetColumnSpan(hoursTable, 4);
                             }
                             if (response[i].FieldType == "Hidden")
                             {
@@ -412,7 +412,7 @@ namespace ApprovalCenter.Views
                                     new Label{Style = (Style)Application.Current.Resources["LblBold14"],Text="Comments", FontAttributes=FontAttributes.None }
                                 }
                                 };
-                                Editor e = new Editor
+                                Editor commentEditor = new Editor
                                 {
                                     Style = (Style)Application.Current.Resources["LblReg14"],
                                     BackgroundColor = AppInfo.RequestedTheme == AppTheme.Light ? Color.FromHex("#ECECEC") : Color.FromHex("#4d4d4d"),
@@ -429,7 +429,7 @@ namespace ApprovalCenter.Views
                                     {
                                         Children =
                                     {
-                                        e
+                                        commentEditor
                                     }
                                     }
                                 };
@@ -437,18 +437,18 @@ namespace ApprovalCenter.Views
                                 // rejection. Other headers say they are always needed.
                                 if (UCNavigation.HeaderTitle == "LMS" || UCNavigation.HeaderTitle == "Time Card")
                                 {
-                                    e.Placeholder = "  Comments are mandatory for rejection"; ;
+                                    commentEditor.Placeholder = "  Comments are mandatory for rejection"; ;
                                 }
 
                                 else
                                 {
-                                    e.Placeholder = "Comments is mandatory";
+                                    commentEditor.Placeholder = "Comments is mandatory";
                                 }
                                 // Once a comment box is shown, Reject starts disabled. Only
                                 // EditorText_Changed turns it back on.
                                 RejectBtn.IsEnabled = false;
                                 RejectBtn.BackgroundColor = Color.LightGray;
-                                e.TextChanged += this.EditorText_Changed;
+                                commentEditor.TextChanged += this.EditorText_Changed;
                                 stackLabel.Children.Add(frame);
                                 stackLabel.Children.Add(new Label { Style = (Style)Application.Current.Resources["LblReg14"], Text = "Max 200 characters", HorizontalOptions = LayoutOptions.EndAndExpand, FontAttributes = FontAttributes.None });
                                 // The comment box spans columns 0 to 3 and rows i to i + 3 (the

@@ -70,9 +70,9 @@ namespace ApprovalCenter.Views
         {
             try
             {
-                Regex word = new Regex(@"^\s+");
+                Regex regex = new Regex(@"^\s+");
                 // This is measured before trimming, so it describes the text as typed.
-                bool isValid = word.IsMatch(EditorComment.Text);
+                bool isValid = regex.IsMatch(EditorComment.Text);
                 
                 ConfirmButtonFrame.IsEnabled = true;
                 // Writing the trimmed text back raises TextChanged again. That nested pass sees no

@@ -496,7 +496,7 @@ namespace ApprovalCenter
                                     {
                                         // Time Card lists are narrowed further by year before they
                                         // are shown.
-                                        LoadDefaultYearSelectedDataAsync();
+                                        LoadDefaultYearSelectedData();
                                     }
                                     else
                                     {
@@ -1394,7 +1394,7 @@ namespace ApprovalCenter
         #region YearlyFilter
 
         // This method Loads the data on the load time
-        private void LoadDefaultYearSelectedDataAsync()
+        private void LoadDefaultYearSelectedData()
         {
             try
             {

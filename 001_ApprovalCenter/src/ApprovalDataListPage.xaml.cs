@@ -159,8 +159,7 @@ namespace ApprovalCenter
                             // every row's first RequestID and RoleID in SegmentList order, which
                             // keeps them paired.
                             objApprovalDataListViewModel.SelectedItemCount += 1;
-                            var requestIds = SegmentList.Select(f => f.First().RequestID).ToList();
-                            SelectedRequestedId = requestIds;
+                            SelectedRequestedId = SegmentList.Select(f => f.First().RequestID).ToList();
                             SelectedRoleId = SegmentList.Select(f => f.First().RoleID).ToList();
                         }
                     }

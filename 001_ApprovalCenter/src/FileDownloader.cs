@@ -73,8 +73,7 @@ namespace ApprovalCenter
                 {
                     client.DefaultRequestHeaders.Add("User-Agent", SharedUserAgent);
                     var response = await client.GetAsync(url);
-                    var htmlString = await response.Content.ReadAsStringAsync();
-                    return htmlString;
+                    return await response.Content.ReadAsStringAsync();
                 }
             }
             catch (Exception Ex)

@@ -46,8 +46,7 @@ namespace ApprovalCenter
 
             using (StreamReader sr = new StreamReader(stream))
             {
-                var resultingObject = serializer.Deserialize(sr, typeof(T));
-                return (T)resultingObject;
+                return (T)serializer.Deserialize(sr, typeof(T));
             }
         }
 

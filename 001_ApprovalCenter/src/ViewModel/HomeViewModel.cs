@@ -262,8 +262,7 @@ namespace ApprovalCenter.ViewModel
                 var resource = "ApprovalCenter.JsonFiles.approvalList.json";
                 using (var reader = new System.IO.StreamReader(assembly.GetManifestResourceStream(resource)))
                 {
-                    var list = JsonConvert.DeserializeObject<List<Approvals>>(reader.ReadToEnd());
-                    ApprovalList = list;
+                    ApprovalList = JsonConvert.DeserializeObject<List<Approvals>>(reader.ReadToEnd());
 
                 }
             }

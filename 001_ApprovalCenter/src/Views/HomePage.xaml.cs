@@ -128,8 +128,7 @@ namespace ApprovalCenter.Views
             { 
                 // Closing is platform specific; a failure is only reported to App Center and the
                 // app stays open.
-                var closer = DependencyService.Get<IAppClose>();
-                closer.CloseApp();
+                DependencyService.Get<IAppClose>().CloseApp();
             }
             catch (Exception ex)
             {

@@ -29,7 +29,7 @@ namespace ApprovalCenter
 
             // The version label text is set once here. Later changes to App.AppVersionName do not
             // update it.
-            SliderMeunVersionName.Text = "Ver: " + App.AppVersionName;
+            SliderMenuVersionName.Text = "Ver: " + App.AppVersionName;
 
         }
 
@@ -304,7 +304,7 @@ namespace ApprovalCenter
 
             else if (propertyName == VersionNumberVisibleProperty.PropertyName)
             {
-                SliderMeunVersionName.IsVisible = VersionNumberVisible;
+                SliderMenuVersionName.IsVisible = VersionNumberVisible;
             }
             else if (propertyName == IsBoldTitleProperty.PropertyName)
             {

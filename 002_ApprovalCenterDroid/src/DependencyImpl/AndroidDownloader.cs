@@ -25,7 +25,7 @@ namespace ApprovalCenter.Droid.DependencyImpl
         private long TotalBytes = 0;
         public static WebClient webClient;
         private int ID;
-        private int iPorgress;
+        private int iProgress;
         string strCurrentProgress = "";
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace ApprovalCenter.Droid.DependencyImpl
                         OnFileDownloaded?.Invoke(this, new DownloadEventArgs(true, ID));
                         webClient.DownloadProgressChanged -= WebClient_DownloadProgressChanged;
                         webClient.DownloadFileCompleted -= Completed;
-                        iPorgress = 0;
+                        iProgress = 0;
                         await Task.Delay(3000);
                         Java.IO.File file = new Java.IO.File(pathToNewFile);
                         // From API 24 on, the file is shared through the FileProvider to avoid FileUriExposedException
@@ -239,7 +239,7 @@ namespace ApprovalCenter.Droid.DependencyImpl
                         OnFileDownloaded?.Invoke(this, new DownloadEventArgs(true, ID));
                         webClient.DownloadProgressChanged -= WebClient_DownloadProgressChanged;
                         webClient.DownloadFileCompleted -= CompletedIndivisualApp;
-                        iPorgress = 0;
+                        iProgress = 0;
                         await Task.Delay(3000);
                         Java.IO.File file = new Java.IO.File(pathToNewFile_indivisual);
                         // From API 24 on, the file is shared through the FileProvider to avoid FileUriExposedException
@@ -307,7 +307,7 @@ namespace ApprovalCenter.Droid.DependencyImpl
                         OnFileDownloaded?.Invoke(this, new DownloadEventArgs(true, ID));
                         webClient.DownloadProgressChanged -= WebClient_DownloadProgressChanged;
                         webClient.DownloadFileCompleted -= Completed_new;
-                        iPorgress = 0;
+                        iProgress = 0;
                         await Task.Delay(3000);
                         Java.IO.File file = new Java.IO.File(pathToNewFile_new);
                         // From API 24 on, the file is shared through the FileProvider to avoid FileUriExposedException
@@ -376,30 +376,30 @@ namespace ApprovalCenter.Droid.DependencyImpl
                     if (e.ProgressPercentage <= 100)
                     {
                         Console.WriteLine("########################################### Progress AppID  " + ID.ToString() + "   ##################################");
-                        iPorgress = (int)Math.Round(((100.0 * e.BytesReceived) / TotalBytes));
-                        if ((iPorgress == 0 || iPorgress == 5 || iPorgress == 10 || iPorgress == 15 || iPorgress == 20 ||
-                        iPorgress == 25 || iPorgress == 30 || iPorgress == 35 || iPorgress == 40 || iPorgress == 45 ||
-                        iPorgress == 50 || iPorgress == 55 || iPorgress == 60 || iPorgress == 65 || iPorgress == 70 ||
-                        iPorgress == 75 || iPorgress == 80 || iPorgress == 85 || iPorgress == 90 || iPorgress == 95 ||
-                        iPorgress == 100) && (App.appUpdateStatus != null && App.appUpdateStatus.Count > 0))
+                        iProgress = (int)Math.Round(((100.0 * e.BytesReceived) / TotalBytes));
+                        if ((iProgress == 0 || iProgress == 5 || iProgress == 10 || iProgress == 15 || iProgress == 20 ||
+                        iProgress == 25 || iProgress == 30 || iProgress == 35 || iProgress == 40 || iProgress == 45 ||
+                        iProgress == 50 || iProgress == 55 || iProgress == 60 || iProgress == 65 || iProgress == 70 ||
+                        iProgress == 75 || iProgress == 80 || iProgress == 85 || iProgress == 90 || iProgress == 95 ||
+                        iProgress == 100) && (App.appUpdateStatus != null && App.appUpdateStatus.Count > 0))
                         {
                             for (int i = 0; i < App.appUpdateStatus.Count; i++)
                             {
                                 strCurrentProgress = App.appUpdateStatus[i].InstallStstus;
                                 if (App.appUpdateStatus[i].UpdatedPushNotification == false)
                                 {
-                                    App.appUpdateStatus[i].InstallStstus = "Updating " + iPorgress.ToString() + "%";
+                                    App.appUpdateStatus[i].InstallStstus = "Updating " + iProgress.ToString() + "%";
                                     if (strCurrentProgress != App.appUpdateStatus[i].InstallStstus)
                                     {
-                                        OnFileDownloadProgress?.Invoke(this, new DownloadProgressEventArgs(iPorgress, App.appUpdateStatus[i].ID));
+                                        OnFileDownloadProgress?.Invoke(this, new DownloadProgressEventArgs(iProgress, App.appUpdateStatus[i].ID));
                                     }
                                 }
                                 else
                                 {
-                                    App.appUpdateStatus[i].InstallStstus = "Updating " + iPorgress.ToString() + "%";
+                                    App.appUpdateStatus[i].InstallStstus = "Updating " + iProgress.ToString() + "%";
                                     if (strCurrentProgress != App.appUpdateStatus[i].InstallStstus)
                                     {
-                                        OnFileDownloadProgress?.Invoke(this, new DownloadProgressEventArgs(iPorgress, App.appUpdateStatus[i].ID));
+                                        OnFileDownloadProgress?.Invoke(this, new DownloadProgressEventArgs(iProgress, App.appUpdateStatus[i].ID));
                                     }
                                 }
                             }

@@ -105,8 +105,7 @@ namespace ApprovalCenter.Droid
                 // startup.
                 try
                 {
-                    string version = packageManager.GetPackageInfo(packageName, 0).VersionName;
-                    App.AppVersionName = version;
+                    App.AppVersionName = packageManager.GetPackageInfo(packageName, 0).VersionName;
                 }
                 catch (Android.Content.PM.PackageManager.NameNotFoundException e)
                 {

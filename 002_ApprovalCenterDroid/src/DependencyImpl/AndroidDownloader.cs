@@ -423,8 +423,7 @@ namespace ApprovalCenter.Droid.DependencyImpl
 
         public Task DownloadFile(string url)
         {
-            Task task = new Task(null);
-            return task;
+            return new Task(null);
         }
     }
 }

@@ -99,7 +99,7 @@ namespace PinAuthentication
                 // ServicePointManager goes through the pin check, not just this client's. Each new
                 // RestApiClient assigns it again.
                 ServicePointManager.ServerCertificateValidationCallback =
-                    (s, x509Cert, chain, sslPolicyErrors) => RestApiClient.PinPublicKeyCopy(s, x509Cert, chain, sslPolicyErrors);
+                    (s, x509Cert, chain, sslPolicyErrors) => RestApiClient.PinPublicKey(s, x509Cert, chain, sslPolicyErrors);
 
                 AppEnvironment = AppEnvironment.Production; //Production
                 // The second NativeMessageHandler argument turns on custom certificate
@@ -363,12 +363,12 @@ namespace PinAuthentication
 
                     var bytes = await RequestResponse.Content.ReadAsStreamAsync();
 
-                    var stream1 = await RequestResponse.Content.ReadAsStreamAsync();
+                    var responseStream = await RequestResponse.Content.ReadAsStreamAsync();
 
                     // If the body does not parse to an object, a fresh T stands in, so with this
                     // overload a successful call never returns null. StatusCode 1 marks HTTP
                     // success, whether or not the body parsed.
-                    response = JSONParser.CreateFromJsonStream<T>(stream1);
+                    response = JSONParser.CreateFromJsonStream<T>(responseStream);
                     if (response == null)
                     {
                         response = new T();
@@ -964,7 +964,7 @@ namespace PinAuthentication
                             theRequest.RequestBody = "";
 
 
-                            MultipartFormDataContent form1 = new MultipartFormDataContent();
+                            MultipartFormDataContent multipartForm = new MultipartFormDataContent();
                             StreamContent strContent = new StreamContent(Providers.FileHelper.FileStreamOpen(file));
 
                             strContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
@@ -975,8 +975,8 @@ namespace PinAuthentication
                             strContent.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("name", "contentFile"));
                             strContent.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("filename", "\"" + theRequest.FileName + "\""));
 
-                            form1.Add(strContent, "files");
-                            RequestResponse = await client.PostAsync(resource, form1);
+                            multipartForm.Add(strContent, "files");
+                            RequestResponse = await client.PostAsync(resource, multipartForm);
 
                             break;
                     }
@@ -1161,7 +1161,7 @@ namespace PinAuthentication
         /// string, equals one of the four pinned values. A null certificate, any other key, or an
         /// exception rejects it. The decision rests on this string match alone.
         /// </summary>
-        private static bool PinPublicKeyCopy(
+        private static bool PinPublicKey(
         Object sender,
         X509Certificate certificate,
         X509Chain chain,
@@ -1174,24 +1174,24 @@ namespace PinAuthentication
                 // GetPublicKeyString yields uppercase hex of the key bytes, and Equals compares
                 // ordinally and case-sensitively, so the pinned constants must stay in the same
                 // uppercase hex form.
-                var interop = certificate.GetPublicKeyString();
+                var serverCertificateKey = certificate.GetPublicKeyString();
 
-                if (interop.Equals(PublicKey1))
+                if (serverCertificateKey.Equals(PublicKey1))
                 {
                     IsCertificateTrusted = true;
                     return true;
                 }
-                if (interop.Equals(PublicKeyWifi))
+                if (serverCertificateKey.Equals(PublicKeyWifi))
                 {
                     IsCertificateTrusted = true;
                     return true;
                 }
-                if (interop.Equals(PublicKeyNew))
+                if (serverCertificateKey.Equals(PublicKeyNew))
                 {
                     IsCertificateTrusted = true;
                     return true;
                 }
-                if (interop.Equals(PublicKeyprod))
+                if (serverCertificateKey.Equals(PublicKeyprod))
                 {
                     IsCertificateTrusted = true;
                     return true;

@@ -359,9 +359,9 @@ namespace PinAuthentication
                         return response;
                     }
 
-                    var vvv = await RequestResponse.Content.ReadAsStringAsync();
+                    await RequestResponse.Content.ReadAsStringAsync();
 
-                    var bytes = await RequestResponse.Content.ReadAsStreamAsync();
+                    await RequestResponse.Content.ReadAsStreamAsync();
 
                     var responseStream = await RequestResponse.Content.ReadAsStreamAsync();
 
@@ -473,7 +473,7 @@ namespace PinAuthentication
                 // 500 reply, for example, gives HttpStatusCode 500 and StatusCode 1.
                 if (RequestResponse.StatusCode == HttpStatusCode.OK)
                 {
-                    var vvv = await RequestResponse.Content.ReadAsStringAsync();
+                    await RequestResponse.Content.ReadAsStringAsync();
                     response = JSONParser.CreateFromJsonStream<T>(await RequestResponse.Content.ReadAsStreamAsync());
 
                 }
@@ -823,8 +823,8 @@ namespace PinAuthentication
                         return response;
                     }
 
-                    var rr = await RequestResponse.Content.ReadAsStringAsync();
-                    var rs = await RequestResponse.Content.ReadAsStreamAsync();
+                    await RequestResponse.Content.ReadAsStringAsync();
+                    await RequestResponse.Content.ReadAsStreamAsync();
 
 
                     var responseStream = await RequestResponse.Content.ReadAsStreamAsync();
@@ -1011,8 +1011,8 @@ namespace PinAuthentication
 
 
 
-                    var vvv = await RequestResponse.Content.ReadAsStringAsync();
-                    var Dd = await RequestResponse.Content.ReadAsStreamAsync();
+                    await RequestResponse.Content.ReadAsStringAsync();
+                    await RequestResponse.Content.ReadAsStreamAsync();
 
                     var responseStream = await RequestResponse.Content.ReadAsStreamAsync();
                     response = JSONParser.CreateFromJsonStream<T>(responseStream);

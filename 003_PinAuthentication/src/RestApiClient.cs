@@ -16,7 +16,7 @@ using PinAuthentication.Models;
 
 namespace PinAuthentication
 {
-    #region API CLIENT 22
+    #region API CLIENT
 
     public class RestApiClient
     {

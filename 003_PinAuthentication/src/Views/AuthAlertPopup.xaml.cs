@@ -15,11 +15,11 @@ namespace PinAuthentication.Views
         /// The button is wired before the view model is bound. A page of 0 only closes the popup;
         /// any other value closes it and then navigates.
         /// </summary>
-        public AuthAlertPopup(string heading, string imageName, string content1, string content2, string buttonText = "", int page = 0, bool isButtonVisible = false)
+        public AuthAlertPopup(string heading, string imageName, string content, string subContent, string buttonText = "", int page = 0, bool isButtonVisible = false)
         {
             InitializeComponent();
             RegisterClick(buttonText, page, isButtonVisible);
-            this.BindingContext = new AuthAlertPopupViewModel(heading, imageName, content1, content2);
+            this.BindingContext = new AuthAlertPopupViewModel(heading, imageName, content, subContent);
 
         }
 
@@ -36,14 +36,14 @@ namespace PinAuthentication.Views
                     {
                         // One handler is attached per construction, so each popup instance gets
                         // exactly one.
-                        this.AlertButton.Clicked += async (e, s) =>
+                        this.AlertButton.Clicked += async (s, e) =>
                         {
                             await PopupNavigation.Instance.PopAsync(true);
                         };
                     }
                     else
                     {
-                        this.AlertButton.Clicked += async (e, s) =>
+                        this.AlertButton.Clicked += async (s, e) =>
                         {
                             // The popup is awaited off the stack before navigation starts.
                             await PopupNavigation.Instance.PopAsync(true);
@@ -87,12 +87,12 @@ namespace PinAuthentication.Views
         public event PropertyChangedEventHandler PropertyChanged;
         string _headerText, _contentText, _subContentText, _alertImage;
         bool _isAlertImageVisible, _isSubContentVisible;
-        public AuthAlertPopupViewModel(string heading, string imageName, string content1, string content2)
+        public AuthAlertPopupViewModel(string heading, string imageName, string content, string subContent)
         {
             HeaderText = heading;
             AlertImage = imageName;
-            ContentText = content1;
-            SubContentText = content2;
+            ContentText = content;
+            SubContentText = subContent;
         }
         protected virtual void OnPropertyChanged(string propertyName)
         {
@@ -141,7 +141,7 @@ namespace PinAuthentication.Views
                 {
                     _subContentText = value;
                     OnPropertyChanged("SubContentText");
-                    // Empty or null content2 leaves the sub-content hidden, because the flag
+                    // Empty or null subContent leaves the sub-content hidden, because the flag
                     // starts false.
                     if(!string.IsNullOrEmpty(_subContentText)) {
                         this.IsSubContentVisible = true;

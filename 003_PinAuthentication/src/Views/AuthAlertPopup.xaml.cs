@@ -47,7 +47,7 @@ namespace PinAuthentication.Views
                         {
                             // The popup is awaited off the stack before navigation starts.
                             await PopupNavigation.Instance.PopAsync(true);
-                            NavigateAuthPage.NavigateTo(Convert.ToInt32(page));
+                            NavigateAuthPage.NavigateTo(page);
                         };
                     }
                 }

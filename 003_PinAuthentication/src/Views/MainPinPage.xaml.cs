@@ -48,7 +48,7 @@ namespace PinAuthentication.Views
                 DeviceVerificationReq request = new DeviceVerificationReq();
                 Cryptography cryptography = new Cryptography();
                 string devId = cryptography.OpenSSLEncrypt(PinDataModel.DeviceId, PinDataModel.PublicKey);
-                string devicePlatForm = cryptography.OpenSSLEncrypt(Convert.ToString(Device.RuntimePlatform), PinDataModel.PublicKey);
+                string devicePlatForm = cryptography.OpenSSLEncrypt(Device.RuntimePlatform, PinDataModel.PublicKey);
 
                 request.DeviceID = devId;
                 request.DevicePlatform = devicePlatForm;
@@ -164,7 +164,7 @@ namespace PinAuthentication.Views
                 DeviceVerificationReq request = new DeviceVerificationReq();
                 Cryptography cryptography = new Cryptography();
                 string devId = cryptography.OpenSSLEncrypt(PinDataModel.DeviceId, PinDataModel.PublicKey);
-                string devicePlatForm = cryptography.OpenSSLEncrypt(Convert.ToString(Device.RuntimePlatform), PinDataModel.PublicKey);
+                string devicePlatForm = cryptography.OpenSSLEncrypt(Device.RuntimePlatform, PinDataModel.PublicKey);
 
                 request.DeviceID = devId;
                 request.DevicePlatform = devicePlatForm;

@@ -21,9 +21,7 @@ namespace PinAuthentication
 				MissingMemberHandling = MissingMemberHandling.Ignore
 			};
 
-			var s = JsonConvert.SerializeObject(obj, settings);
-
-			return s;
+			return JsonConvert.SerializeObject(obj, settings);
 		}
 
 		/// <summary>

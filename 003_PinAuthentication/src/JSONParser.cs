@@ -39,19 +39,19 @@ namespace PinAuthentication
 
 			// Stays default(T) when parsing fails, so callers get null or zero rather than an
 			// exception.
-			T o = default(T);
+			T result = default(T);
 
 			try
 			{
 				// Any parse error is swallowed; a malformed payload is indistinguishable from a
 				// JSON null.
-				o = JsonConvert.DeserializeObject<T>(value, settings);
+				result = JsonConvert.DeserializeObject<T>(value, settings);
 			}
 			catch (Exception)
 			{
 			}
 
-			return o;
+			return result;
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
 using Microsoft.AppCenter.Crashes;
 using PinAuthentication.Encryption;
+using PinAuthentication.Enums;
 using PinAuthentication.Model.ServiceModel;
 using PinAuthentication.Models;
 using Plugin.Connectivity;
@@ -119,7 +120,7 @@ namespace PinAuthentication.Views
                                     // auto-dismissed and carries a "Login" action.
                                     if (response.PageNumber == "4")
                                     {
-                                        await _navigation.PushPopupAsync(new AuthAlertPopup("Success", null, response.Message, null, "Login", 4, true));
+                                        await _navigation.PushPopupAsync(new AuthAlertPopup("Success", null, response.Message, null, "Login", (int)AuthPageEnum.LoginScreen, true));
                                         IsButtonEnabled = true;
                                     }
                                     else

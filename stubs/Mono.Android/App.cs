@@ -69,7 +69,7 @@ namespace Android.App
         /// <summary>
         /// The app's AndroidManifest.xml. Set by the host; else APPROVALCENTER_MANIFEST; else
         /// found by walking up from the program's folder to the checkout that holds
-        /// 002_ApprovalCenterDroid.
+        /// ApprovalCenter.Droid.
         /// </summary>
         public static string ManifestPath
         {
@@ -86,13 +86,13 @@ namespace Android.App
                 }
                 for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
                 {
-                    path = Path.Combine(dir.FullName, "002_ApprovalCenterDroid", "AndroidManifest.xml");
+                    path = Path.Combine(dir.FullName, "ApprovalCenter.Droid", "AndroidManifest.xml");
                     if (File.Exists(path))
                     {
                         return path;
                     }
                 }
-                throw new FileNotFoundException("002_ApprovalCenterDroid/AndroidManifest.xml");
+                throw new FileNotFoundException("ApprovalCenter.Droid/AndroidManifest.xml");
             }
             set { s_manifestPath = value; }
         }

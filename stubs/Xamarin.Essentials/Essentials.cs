@@ -32,7 +32,7 @@ namespace Xamarin.Essentials
         }
 
         // The manifest is found through APPROVALCENTER_MANIFEST, else by walking up from the
-        // program's folder to the checkout that holds 002_ApprovalCenterDroid.
+        // program's folder to the checkout that holds ApprovalCenter.Droid.
         static string ManifestPath()
         {
             var path = Environment.GetEnvironmentVariable("APPROVALCENTER_MANIFEST");
@@ -42,13 +42,13 @@ namespace Xamarin.Essentials
             }
             for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
             {
-                path = Path.Combine(dir.FullName, "002_ApprovalCenterDroid", "AndroidManifest.xml");
+                path = Path.Combine(dir.FullName, "ApprovalCenter.Droid", "AndroidManifest.xml");
                 if (File.Exists(path))
                 {
                     return path;
                 }
             }
-            throw new FileNotFoundException("002_ApprovalCenterDroid/AndroidManifest.xml");
+            throw new FileNotFoundException("ApprovalCenter.Droid/AndroidManifest.xml");
         }
     }
 }
